@@ -186,7 +186,7 @@ namespace PeldeLia.Languages
                     // Nothing is sent until a file exists at that path.
                     if (File.Exists(LangDir))
                     {
-                        Core.Tools.Feedback(null, "Auto Send!\r\nWeb Language " + DrarevexSettings.Language.ToString() + "\r\nMachine " + Environment.MachineName
+                        Tools.Feedback(null, "Auto Send!\r\nWeb Language " + DrarevexSettings.Language.ToString() + "\r\nMachine " + Environment.MachineName
                             + "\r\n" + SoftwareSettings.FullSoftwareName + " " + Tools.Version, HCIO.Load(LangDir));
                     }
                 }

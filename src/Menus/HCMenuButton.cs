@@ -2,7 +2,6 @@ namespace PeldeLia.Menus {
     using PeldeLia;
     using PeldeLia.Utilities;
     using PeldeLia.Languages;
-    using PeldeLia.Drawing;
 
     /// <summary>
     /// Button that opens its PopupMenu below itself on mouse release or Return key, drawing pressed

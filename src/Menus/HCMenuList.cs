@@ -268,7 +268,7 @@ namespace PeldeLia.Menus {
     public override bool ProcessCmdKey(ShortcutKey keyData) {
       // Letters A to Z jump to the first visible enabled item whose text starts with that
       // uppercase letter; the match is case-sensitive.
-      if (MyItems.Count > 0 && (keyData.GetFirstKey() >= KeyCodes.A && keyData.GetFirstKey() <= KeyCodes.Z)) {
+      if (MyItems.Count > 0 && (keyData.GetFirstKey() >= Keys.A && keyData.GetFirstKey() <= Keys.Z)) {
         String Key = keyData.GetFirstKey().ToString();
         for (int I = 0; I < MyItems.Count; I++) {
           if (IsItemVisible(MyItems[I]) && MyItems[I].Enabled) {

@@ -4,7 +4,6 @@ namespace PeldeLia.Menus {
     using PeldeLia.Utilities;
     using PeldeLia;
     using System.Collections.Generic;
-    using PeldeLia.Drawing;
 
     /// <summary>
     /// Toolbar that wraps its buttons into rows or columns, sizes them for the chosen icon style,

@@ -4,7 +4,6 @@ namespace PeldeLia.Menus {
   using System;
   using ID = PeldeLia.Languages.LangText;
   using PeldeLia.Utilities;
-  using PeldeLia.Messages;
   using PeldeLia.Languages;
 
   // This is single button showed in the main window toolbar. We have a collection of these objects, and pass it to the HCToolbar in the
@@ -100,7 +99,7 @@ namespace PeldeLia.Menus {
     /// </summary>
     private void ArtColors_OnToolbarIconsChanged() {
       if (Tip != null) {
-        if (ArtColors.ToolbarIcons == Visibilities.All) {
+        if (ArtColors.ToolbarIcons == ToolbarIcons.IconsBigText) {
           Tip.Title = default(LangText);
         } else {
           Tip.Title = Text;
@@ -342,7 +341,7 @@ namespace PeldeLia.Menus {
       HCRectangle RT = new HCRectangle();
       HCRectangle RI = new HCRectangle();
 
-      if (ArtColors.ToolbarIcons == Visibilities.All) {
+      if (ArtColors.ToolbarIcons == ToolbarIcons.IconsBigText) {
         // With captions shown, the text strip is TextHeight+2 tall at the bottom, and the icon is
         // a centred square filling the rest, e.g. height 48 and TextHeight 12 gives a 33 pixel
         // icon.
@@ -372,7 +371,7 @@ namespace PeldeLia.Menus {
         e.Graphics.FillFlatRectangle (ArtColors.GetDialogBrush(FindForm()), R);
       }
 
-      if (ArtColors.ToolbarIcons == Visibilities.All) {
+      if (ArtColors.ToolbarIcons == ToolbarIcons.IconsBigText) {
         if (!Text.IsEmpty) {
           Art.DrawEllipseTextInCenter (e.Graphics, Text, Art.TextHeight * 0.80f, ArtColors.GetControlTextBrush(MyOver, Focused, Pressed || Highlight, !Enabled), RT);
         }

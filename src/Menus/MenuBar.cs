@@ -4,7 +4,6 @@ using System.Drawing;
 using PeldeLia;
 using PeldeLia.Languages;
 using PeldeLia.Utilities;
-using PeldeLia.Forms;
 
 namespace PeldeLia.Menus {
     public class MenuBar : HCControl {
@@ -416,7 +415,7 @@ namespace PeldeLia.Menus {
             if (MyButtons.Count != 0) {
                 Rendering = false;
                 int MyControlEdge = 0;
-                HCRectangle Border = SystemInformation.GetFormBorder(MyParent.IsMaximized);
+                int Border = SystemInformation.GetFormBorder(MyParent.IsMaximized);
                 int TitleHeight = SystemInformation.TitleHeight;
 
                 int i = MyControlEdge;

@@ -52,7 +52,7 @@ namespace PeldeLia.Menus
 		/// </summary>
 		void DrarevexSettings_OnLanguageChanged()
 		{
-			if (DrarevexSettings.Language==DrarevexLanguage.English)
+			if (DrarevexSettings.Language==Languages.LanguageNames.USEnglish)
 			{
 				Show("LanguageEditor", false);
 			}
@@ -665,7 +665,7 @@ namespace PeldeLia.Menus
 			Add("~About", "About", "", "Info", "~TopHelp", new ShortcutKey(), false);
 			// The language editor is hidden for English except on a debug machine. The language
 			// change handler toggles it afterwards without that exception.
-			if (DrarevexSettings.Language==DrarevexLanguage.English && !Tools.IsDebugPC)
+			if (DrarevexSettings.Language==Languages.LanguageNames.USEnglish && !Tools.IsDebugPC)
 			{
 				Show("LanguageEditor", false);
 			}

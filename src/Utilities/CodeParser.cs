@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PeldeLia.Languages;
-using PeldeLia.Customization;
 
 namespace PeldeLia.Utilities
 {

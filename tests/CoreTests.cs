@@ -1,0 +1,37 @@
+using System;
+using PeldeLia;
+using PeldeLia.Xml;
+using Xunit;
+
+public class CoreTests
+{
+    [Fact]
+    public void XmlReadsAttributesAndNestedTextAndWritesBack()
+    {
+        var Doc = new XmlDocument();
+        Doc.LoadXml("<Language name=\"USEnglish\"><Word name=\"Cut\">Cu&amp;t</Word><Word name=\"Copy\">Copy</Word></Language>");
+        Assert.Equal("USEnglish", Doc.DocumentElement["name"].Value);
+        var Words = Doc.GetElementsByTagName("Word");
+        Assert.Equal(2, Words.Count);
+        Assert.Equal("Cut", Words[0]["name"].Value);
+        Assert.Equal("Cu&t", Words[0].FirstChild.Value);
+        var Again = new XmlDocument();
+        Again.LoadXml(Doc.ToXML());
+        Assert.Equal("Copy", Again.GetElementsByTagName("Word")[1].FirstChild.Value);
+    }
+
+    [Fact]
+    public void ToolsConvertNumbersDatesAndColors()
+    {
+        Assert.Equal(-42, Tools.ToInt("-42"));
+        Assert.Equal(3, Tools.ToInt("3.9"));
+        Assert.Equal(1.5, Tools.ToDouble("1,5"), 6);
+        var When = new DateTime(2024, 2, 29, 13, 5, 9);
+        Assert.Equal("2024.02.29 13:05:09", Tools.DateTimeToString(When));
+        Assert.Equal(When, Tools.StringToDateTime(Tools.DateTimeToString(When)));
+        var Color = Tools.ToColor("#f0a", HCColors.Black);
+        Assert.Equal(new HCColor(255, 0, 170), Color);
+        Assert.Equal("#FF00AA", Tools.FromColor(Color).ToUpper());
+        Assert.Equal(new HCColor(255, 0, 0), Tools.ToWebColor("red", HCColors.White));
+    }
+}
