@@ -1812,7 +1812,8 @@ namespace PeldeLia
                 if (MyControl.InPopup && MyControl.Parent != null && !MyControl.Parent.InPopup)
                     return false;
             }
-            return false;
+            // A key that no control handled runs a menu shortcut.
+            return MyToolBar != null && MyToolBar.RunShortcut(keyData);
         }
 
         private void FindNextActive()
