@@ -16,7 +16,8 @@ namespace PeldeLia
     /// Watches the settings folder so an outside change to Settings.xml can trigger a reload.
     /// </summary>
     private static FileSystemWatcher MyWatcher = new FileSystemWatcher();
-    private static Dictionary<String, String> MyValues = new Dictionary<String, String>();
+    private static SettingsFile MyFile = new SettingsFile();
+    private static Dictionary<String, String> MyValues = MyFile.Values;
     private static Boolean RefreshRequired = false;
     /// <summary>
     /// Cleared after the first failed save so the user sees the error message only once per run.
@@ -54,26 +55,8 @@ namespace PeldeLia
     }
     private static void LoadValues()
     {
-      // Clearing first means a missing or unreadable file leaves the store empty rather than
-      // holding stale values.
-      MyValues.Clear();
       String Path = SystemInformation.AppFolder + System.IO.Path.DirectorySeparatorChar + "Drarevex Studios" + System.IO.Path.DirectorySeparatorChar + "Settings.xml";
-      if (File.Exists(Path))
-      {
-        try
-        {
-          String Xml = HCIO.Load(Path);
-          PeldeLia.Xml.XmlDocument Doc = new PeldeLia.Xml.XmlDocument();
-          Doc.LoadXml(Xml);
-          // Each child element of the root becomes one entry; a repeated element name throws and,
-          // through the catch, stops the load at that point.
-          for (PeldeLia.Xml.XmlNode MyNode = Doc.DocumentElement.FirstChild; MyNode != null; MyNode = MyNode.NextSibling)
-          {
-            MyValues.Add(MyNode.Name, MyNode.InnerText);
-          }
-        }
-        catch { }
-      }
+      MyFile.Load(Path);
     }
     /// <summary>
     /// Runs on a watcher thread, so it only flags the change; the reload happens later when Refresh
@@ -162,15 +145,7 @@ namespace PeldeLia
           Directory.CreateDirectory(TempFolder);
         }
         Path = SystemInformation.AppFolder + System.IO.Path.DirectorySeparatorChar + "Drarevex Studios" + System.IO.Path.DirectorySeparatorChar + "Settings.xml";
-        HCStringBuilder A = new HCStringBuilder();
-        A.Append("<Settings>\r\n");
-        foreach (KeyValuePair<String, String> MyPair in MyValues)
-        {
-          // Keys are written as element names, so a key must be a valid XML name to read back.
-          A.Append("\t<" + Tools.AttEncode(MyPair.Key) + ">" + Tools.XmlEncode(MyPair.Value) + "</" + Tools.AttEncode(MyPair.Key) + ">\r\n");
-        }
-        A.Append("</Settings>\r\n");
-        HCIO.Save(Path, A.ToString());
+        MyFile.Save(Path);
       }
       catch (Exception ex)
       {
@@ -187,43 +162,18 @@ namespace PeldeLia
     }
     public static String GetString(String Name)
     {
-      if (MyValues.ContainsKey(Name))
-      {
-        return MyValues[Name];
-      }
-      return null;
+      return MyFile.GetString(Name, null);
     }
     public static String GetString(String Name, String Default)
     {
-      if (MyValues.ContainsKey(Name))
-      {
-        return MyValues[Name];
-      }
-      return Default;
+      return MyFile.GetString(Name, Default);
     }
     /// <summary>
     /// A null value removes the entry, so a later GetString returns null or the given default.
     /// </summary>
     public static void SetString(String Name, String Value)
     {
-      if (Value == null)
-      {
-        if (MyValues.ContainsKey(Name))
-        {
-          MyValues.Remove(Name);
-        }
-      }
-      else
-      {
-        if (MyValues.ContainsKey(Name))
-        {
-          MyValues[Name] = Value;
-        }
-        else
-        {
-          MyValues.Add(Name, Value);
-        }
-      }
+      MyFile.SetString(Name, Value);
     }
     public static Double GetDouble(String Name)
     {
@@ -256,19 +206,11 @@ namespace PeldeLia
     }
     public static Int32 GetInteger(String Name)
     {
-      if (MyValues.ContainsKey(Name))
-      {
-        return Tools.ToInt(MyValues[Name]);
-      }
-      return 0;
+      return MyFile.GetInteger(Name, 0);
     }
     public static Int32 GetInteger(String Name, Int32 Default)
     {
-      if (MyValues.ContainsKey(Name))
-      {
-        return Tools.ToInt(MyValues[Name]);
-      }
-      return Default;
+      return MyFile.GetInteger(Name, Default);
     }
     public static void SetInteger(String Name, Int32 Value)
     {
@@ -283,21 +225,11 @@ namespace PeldeLia
     }
     public static Boolean GetBoolean(String Name)
     {
-      if (MyValues.ContainsKey(Name))
-      {
-        // Convert.ToBoolean accepts only "True" or "False" text, ignoring case; any other stored
-        // text throws.
-        return Convert.ToBoolean(MyValues[Name]);
-      }
-      return false;
+      return MyFile.GetBoolean(Name, false);
     }
     public static Boolean GetBoolean(String Name, Boolean Default)
     {
-      if (MyValues.ContainsKey(Name))
-      {
-        return Convert.ToBoolean(MyValues[Name]);
-      }
-      return Default;
+      return MyFile.GetBoolean(Name, Default);
     }
     public static void SetBoolean(String Name, Boolean Value)
     {

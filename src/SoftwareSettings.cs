@@ -1,45 +1,145 @@
-// PLACEHOLDER: to be written for real.
+using System;
+using System.IO;
+
 namespace PeldeLia
 {
+    /// <summary>
+    /// The host program's identity, which the host sets before its first window, and its settings:
+    /// its own values in "Drarevex Studios/SoftwareName.xml" under SystemInformation.AppFolder, and
+    /// machine-wide values in the same place under SystemInformation.GlobalAppFolder. Each file is
+    /// read on first use, and read again when SoftwareName has changed since.
+    /// </summary>
     public static class SoftwareSettings
     {
-        // Uses: HCForm.cs:713, Keyboard.cs:63, Keyboard.cs:65 … (10 sites in 4 files)
         public static string SoftwareName;
-        // Uses: Languages/LanguageWords.cs:190, MessageForm.cs:126, MessageForm.cs:129 … (4 sites in 3 files)
+        /// <summary>
+        /// The title of the program's message boxes.
+        /// </summary>
         public static string FullSoftwareName;
-        // Uses: Languages/DictionaryWords.cs:108, Languages/LanguageWords.cs:184, Languages/LanguageWords.cs:212  (string ending in a separator; "Languages"+major is appended)
+        /// <summary>
+        /// The program's own folder, ending with a directory separator.
+        /// </summary>
         public static string AppDirectory;
-        // Uses: HCForm.cs:52  (assigned to HCBaseForm.Icon, type HCIcon)
         public static HCIcon Icon;
-        // Uses: Menus/MenuManager.cs:416  (number of "Recent<n>" keys read)
+        /// <summary>
+        /// How many "Recent1".."RecentN" entries the recent-files menu reads.
+        /// </summary>
         public static int RecentMax;
-        // Uses: Tools.cs:1941  (only concatenated into the HTTP User-Agent; type free)
         public static string Usage;
-        // Uses: Keyboard.cs:276  (returns a root folder path for the trial-file check, Keyboard.CheckTrialFile)
-        public static string F8() { throw null; }
-        // Uses: HCForm.cs:470, HCForm.cs:482, HCForm.cs:734 … (11 sites in 6 files)
-        public static void Save() { throw null; }
-        // Uses: Keyboard.cs:272, Keyboard.cs:312, Keyboard.cs:319 … (8 sites in 2 files)
-        public static void SaveGlobal() { throw null; }
-        // Uses: Menus/MenuManager.cs:418
-        public static string GetString(string Name) { throw null; }
-        // Uses: HCForm.cs:387, HCForm.cs:407, Menus/HCToolbar.cs:255 … (9 sites in 5 files)
-        public static string GetString(string Name, string Default) { throw null; }
-        // Uses: HCForm.cs:480, Menus/HCToolbar.cs:53, Menus/HCToolbar.cs:192 … (5 sites in 4 files)
-        public static void SetString(string Name, string Value) { throw null; }
-        // Uses: HCForm.cs:730, Keyboard.cs:67, PeldeLia.cs:110 … (5 sites in 5 files)
-        public static int GetInteger(string Name, int Default) { throw null; }
-        // Uses: HCForm.cs:732, Keyboard.cs:68, Utilities/Art.cs:256
-        public static void SetInteger(string Name, int Value) { throw null; }
-        // Uses: Menus/MenuManager.cs:517
-        public static bool GetBoolean(string Name) { throw null; }
-        // Uses: HCForm.cs:383, Menus/MenuBar.cs:286, Tools.cs:1874 … (4 sites in 3 files)
-        public static bool GetBoolean(string Name, bool Default) { throw null; }
-        // Uses: HCForm.cs:469, HCForm.cs:479, Menus/MenuBar.cs:310 … (5 sites in 3 files)
-        public static void SetBoolean(string Name, bool Value) { throw null; }
-        // Uses: HCForm.cs:691, Keyboard.cs:109, Keyboard.cs:157 … (6 sites in 2 files)
-        public static string GetGlobalString(string Name) { throw null; }
-        // Uses: Keyboard.cs:216, Keyboard.cs:218, Keyboard.cs:224 … (12 sites in 2 files)  (null clears)
-        public static void SetGlobalString(string Name, string Value) { throw null; }
+
+        private static SettingsFile MyValues;
+        private static SettingsFile MyGlobalValues;
+
+        private static SettingsFile Values
+        {
+            get { return Open(ref MyValues, SystemInformation.AppFolder); }
+        }
+
+        private static SettingsFile GlobalValues
+        {
+            get { return Open(ref MyGlobalValues, SystemInformation.GlobalAppFolder); }
+        }
+
+        private static SettingsFile Open(ref SettingsFile Store, string Folder)
+        {
+            string NewPath = Path.Combine(Folder, "Drarevex Studios", SoftwareName + ".xml");
+            if (Store == null || Store.Path != NewPath)
+            {
+                Store = new SettingsFile();
+                Store.Load(NewPath);
+            }
+            return Store;
+        }
+
+        /// <summary>
+        /// The machine-wide folder under which Keyboard keeps its own copy of the trial dates:
+        /// beside the machine-wide file, not in it.
+        /// </summary>
+        public static string F8()
+        {
+            return Path.Combine(SystemInformation.GlobalAppFolder, "Drarevex Studios", SoftwareName);
+        }
+
+        public static void Save()
+        {
+            Save(Values);
+        }
+
+        public static void SaveGlobal()
+        {
+            Save(GlobalValues);
+        }
+
+        /// <summary>
+        /// A failed write is reported through Tools.TrackError; the values stay in memory.
+        /// </summary>
+        private static void Save(SettingsFile Store)
+        {
+            try
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Store.Path));
+                Store.Save(Store.Path);
+            }
+            catch (Exception ex)
+            {
+                Tools.TrackError("Save Software Settings " + ex.Message);
+            }
+        }
+
+        public static string GetString(string Name)
+        {
+            return Values.GetString(Name, null);
+        }
+
+        public static string GetString(string Name, string Default)
+        {
+            return Values.GetString(Name, Default);
+        }
+
+        /// <summary>
+        /// A null value removes the entry.
+        /// </summary>
+        public static void SetString(string Name, string Value)
+        {
+            Values.SetString(Name, Value);
+        }
+
+        public static int GetInteger(string Name, int Default)
+        {
+            return Values.GetInteger(Name, Default);
+        }
+
+        public static void SetInteger(string Name, int Value)
+        {
+            Values.SetString(Name, Value.ToString());
+        }
+
+        public static bool GetBoolean(string Name)
+        {
+            return Values.GetBoolean(Name, false);
+        }
+
+        public static bool GetBoolean(string Name, bool Default)
+        {
+            return Values.GetBoolean(Name, Default);
+        }
+
+        public static void SetBoolean(string Name, bool Value)
+        {
+            Values.SetString(Name, Value.ToString());
+        }
+
+        public static string GetGlobalString(string Name)
+        {
+            return GlobalValues.GetString(Name, null);
+        }
+
+        /// <summary>
+        /// A null value removes the entry.
+        /// </summary>
+        public static void SetGlobalString(string Name, string Value)
+        {
+            GlobalValues.SetString(Name, Value);
+        }
     }
 }
