@@ -296,7 +296,7 @@ namespace PeldeLia
             }
             return null;
 		}
-		private static ImageCodecInfo GetEncoderInfo(string mimeType)
+		internal static ImageCodecInfo GetEncoderInfo(string mimeType)
 		{
 			ImageCodecInfo[] encoders;
 			encoders = ImageCodecInfo.GetImageEncoders();
