@@ -2397,7 +2397,10 @@ namespace PeldeLia
         public static bool FindNext(string F23, bool F26, ref int F27)
         {
             object[] Table = new object[] { F23, F26, F27 };
-            bool Value = (bool)Assembly.GetExecutingAssembly().GetType(MouseCache.E25).GetMethod(MouseCache.E26).Invoke(null, Table);
+            Type Check = Assembly.GetExecutingAssembly().GetType(MouseCache.E25);
+            // Without the checking type no key can be checked, so none is valid.
+            if (Check == null) return false;
+            bool Value = (bool)Check.GetMethod(MouseCache.E26).Invoke(null, Table);
             F27 = (int)Table[2];
             return Value;
         }

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using PeldeLia;
 using PeldeLia.Stubs;
@@ -46,6 +48,18 @@ public class FeedbackTests
     }
 
     [Fact]
+    public void FeedbackWithDetailsReachesTheServer()
+    {
+        WithServer(Log =>
+        {
+            Assert.True(Tools.Feedback(null, "hello", "details"));
+            string Text = ReadLog(Log, "Task=Feedback");
+            Assert.Contains("POST Task=Feedback Message=hello Account=", Text);
+            Assert.Contains(" Details=details", Text);
+        });
+    }
+
+    [Fact]
     public void TrackReachesTheServer()
     {
         WithServer(Log =>
@@ -53,5 +67,23 @@ public class FeedbackTests
             Tools.Track("Page");
             Assert.Matches("GET Task=Track Page=.*&T=Page Software=", ReadLog(Log, "T=Page"));
         });
+    }
+
+    [Fact]
+    public void FeedbackFailsWithNothingOnTheProxyPort()
+    {
+        var Free = new TcpListener(IPAddress.Loopback, 0);
+        Free.Start();
+        int Port = ((IPEndPoint)Free.LocalEndpoint).Port;
+        Free.Stop();
+        UseProxy(Port);
+        try
+        {
+            Assert.False(Tools.Feedback(null, "hello", "details"));
+        }
+        finally
+        {
+            SoftwareSettings.SetBoolean("OverrideProxy", false);
+        }
     }
 }
