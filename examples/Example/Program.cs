@@ -62,7 +62,7 @@ namespace Example
         protected override void OnResize(EventArgs e)
         {
             base.OnResize(e);
-            MyText.Bounds = GetInnerBounds();
+            MyText.Bounds = InnerBounds;
         }
 
         protected override void OnToolBarSelect(object Value1, string NewId)
