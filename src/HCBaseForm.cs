@@ -338,28 +338,28 @@ namespace PeldeLia {
 		}
 		
 		protected override void OnMouseMove(MouseEventArgs e) {
-			OnBaseMouseMove(new HCMouseEvent(e.X, e.Y, (PeldeLia.MouseButtons)e.Button, e.Delta));
+			OnBaseMouseMove(new HCMouseEvent(e));
 		}
 		
 		protected virtual void OnBaseMouseMove(HCMouseEvent e) {
 		}
 		
 		protected override void OnMouseDown(MouseEventArgs e) {
-			OnBaseMouseDown(new HCMouseEvent(e.X, e.Y, (PeldeLia.MouseButtons)e.Button, e.Delta));
+			OnBaseMouseDown(new HCMouseEvent(e));
 		}
 		
 		protected virtual void OnBaseMouseDown(HCMouseEvent e) {
 		}
 		
 		protected override void OnMouseUp(MouseEventArgs e) {
-			OnBaseMouseUp(new HCMouseEvent(e.X, e.Y, (PeldeLia.MouseButtons)e.Button, e.Delta));
+			OnBaseMouseUp(new HCMouseEvent(e));
 		}
 		
 		protected virtual void OnBaseMouseUp(HCMouseEvent e) {
 		}
 		
 		protected override void OnMouseWheel(MouseEventArgs e) {
-			OnBaseMouseWheel(new HCMouseEvent(e.X, e.Y, (PeldeLia.MouseButtons)e.Button, e.Delta));
+			OnBaseMouseWheel(new HCMouseEvent(e));
 		}
 		
 		protected virtual void OnBaseMouseWheel(HCMouseEvent e) {
@@ -415,7 +415,7 @@ namespace PeldeLia {
 		protected override void OnPaint(PaintEventArgs e) {
 			// A zero-area clip is skipped, so OnBasePaint always gets a non-empty rectangle.
 			if (e.ClipRectangle.Width > 0 && e.ClipRectangle.Height > 0) {
-				OnBasePaint(new HCEvent(new HCGraphics(e.Graphics), new HCRectangle(e.ClipRectangle)));
+				OnBasePaint(new HCEvent(e));
 			}
 		}
 		
@@ -449,14 +449,14 @@ namespace PeldeLia {
 		}
 		
 		protected override void OnKeyDown(KeyEventArgs e) {
-			OnBaseKeyDown(new HCKeyEvent(PeldeLia.Menus.ShortcutKey.Parse((Keys)e.KeyCode)));
+			OnBaseKeyDown(new HCKeyEvent(e));
 		}
 		
 		protected virtual void OnBaseKeyDown(HCKeyEvent e) {
 		}
 		
 		protected override void OnKeyUp(KeyEventArgs e) {
-			OnBaseKeyUp(new HCKeyEvent(PeldeLia.Menus.ShortcutKey.Parse((Keys)e.KeyCode)));
+			OnBaseKeyUp(new HCKeyEvent(e));
 		}
 		
 		protected virtual void OnBaseKeyUp(HCKeyEvent e) {

@@ -49,12 +49,12 @@ namespace PeldeLia
 		{
 			get
 			{
-				if(MyControls==null || MyControls.HostForm==null) return false;
-				return MyControls.HostForm.Rendering;
+				if(MyControls==null || MyControls.Host==null) return false;
+				return MyControls.Host.Rendering;
 			}
 			set
 			{
-				if(MyControls!=null && MyControls.HostForm!=null) MyControls.HostForm.Rendering = value;
+				if(MyControls!=null && MyControls.Host!=null) MyControls.Host.Rendering = value;
 			}
 		}
 		/// <summary>
@@ -200,7 +200,7 @@ namespace PeldeLia
 
 		protected HCGraphics CreateGraphics()
 		{
-			if(MyControls.HostForm!=null) return MyControls.HostForm.CreateGraphics();
+			if(MyControls.Host!=null) return MyControls.Host.CreateGraphics();
 			return null;
 		}
 
@@ -220,15 +220,15 @@ namespace PeldeLia
 
 		public bool InvokeRequired
 		{
-			get {return Controls!=null && Controls.HostForm!=null && Controls.HostForm.InvokeRequired;}
+			get {return Controls!=null && Controls.Host!=null && Controls.Host.InvokeRequired;}
 		}
 		public void Invoke(Delegate Del)
 		{
-			Controls.HostForm.Invoke(Del);
+			Controls.Host.Invoke(Del);
 		}
 		public void Invoke(Delegate Del, object Param)
 		{
-			Controls.HostForm.Invoke(Del,new object[]{Param});
+			Controls.Host.Invoke(Del,new object[]{Param});
 		}
 		/// <summary>
 		/// Turns a screen point into this control's coordinates by subtracting the screen position
@@ -260,8 +260,8 @@ namespace PeldeLia
 			try
 			{
 				P = PointToHost(P);
-				if(Controls==null || Controls.HostForm==null) return P;
-				return Controls.HostForm.PointToScreen(P);
+				if(Controls==null || Controls.Host==null) return P;
+				return Controls.Host.PointToScreen(P);
 			}
 			catch(Exception E)
 			{
@@ -272,7 +272,7 @@ namespace PeldeLia
 		public HCRectangle RectangleToScreen(HCRectangle R)
 		{
 			HCPoint P = PointToHost(R.Location);
-			return new HCRectangle(Controls.HostForm.PointToScreen(P), R.Size);
+			return new HCRectangle(Controls.Host.PointToScreen(P), R.Size);
 		}
 		private HCRectangle OldBounds;
 		public HCColor BackColor
@@ -428,13 +428,13 @@ namespace PeldeLia
 		{
 			if(Selectable && Enabled && Visible && !Focused)
 			{
-				if(Controls.HostForm!=null) Rendering = false;
+				if(Controls.Host!=null) Rendering = false;
 				MyFocused = true;
 				if(InPopup) Tools.ActivePopupControl = this;
 				else Tools.ActiveControl = this;
 				if(GotFocus!=null) GotFocus(this);
 				OnGotFocus();
-				if(Controls.HostForm!=null) Rendering = true;
+				if(Controls.Host!=null) Rendering = true;
 			}
 		}
 		public void Blur()
@@ -698,6 +698,7 @@ namespace PeldeLia
 			OriginalClip = NewClip;
 			Graphics = NewGraphics;
 		}
+		internal HCEvent(PaintEventArgs e) : this(new HCGraphics(e.Graphics), new HCRectangle(e.ClipRectangle)) {}
 	}
 	public class HCMouseEvent
 	{
@@ -721,6 +722,7 @@ namespace PeldeLia
 			Button = NewButton;
 			DragDrop = NewDragDrop;
 		}
+		internal HCMouseEvent(MouseEventArgs e) : this(e.X, e.Y, (MouseButtons)e.Button, e.Delta) {}
 		public HCPoint Location {get {return new HCPoint(X,Y);}}
 	}
 	public class HCKeyEvent
@@ -744,6 +746,7 @@ namespace PeldeLia
 			KeyChar = '\0';
 			Key = NewKey;
 		}
+		internal HCKeyEvent(KeyEventArgs e) : this(ShortcutKey.Parse((Keys)e.KeyCode)) {}
 		public HCKeyEvent(char NewKeyChar)
 		{
 			KeyChar = NewKeyChar;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using PeldeLia.Menus;
 namespace PeldeLia {
-	public class HCControlHolder:BaseControl {
+	public class HCControlHolder:BaseControl,IControlHost {
 		public HCControlHolder() {
 			VDeclareStyles();
 			MyControls=new HCControlList(this,null);

@@ -8,7 +8,7 @@ using PeldeLia.Menus;
 
 namespace PeldeLia
 {
-    public class HCForm : HCBaseForm
+    public class HCForm : HCBaseForm, IControlHost
     {
         private HCControlList MyControls;
         private HCControl MyLastMouseHit;

@@ -59,7 +59,7 @@ namespace PeldeLia
             // than 12.
             if (e.X<=MarginLeft || e.Y<=MarginTop || e.X>=Width-MarginRight || e.Y>=Height-MarginTop)
             {
-                Controls.HostForm.HidePopups();
+                Controls.Host.HidePopups();
                 return;
             }
             Focus();

@@ -596,11 +596,11 @@ namespace PeldeLia {
 	}
 
 	/// <summary>
-	/// Runs on the timer's thread. It stops the timer once the control has no host form, and
+	/// Runs on the timer's thread. It stops the timer once the control has no host, and
 	/// otherwise moves the blink update onto the UI thread. Exceptions from Invoke are discarded.
 	/// </summary>
 	private void OnTick(object State) {
-	    if (Controls.HostForm == null) {
+	    if (Controls.Host == null) {
 		if (MyTimer != null) {
 		    MyTimer.Dispose();
 		    MyTimer = null;
@@ -619,14 +619,14 @@ namespace PeldeLia {
 
 	/// <summary>
 	/// Only CarotBox is invalidated, so a blink repaints just the caret. Nothing is repainted while
-	/// the host form has popups open.
+	/// the host has popups open.
 	/// </summary>
 	private void VTick() {
 	    Rendering = false;
 	    DateTime NewTime = DateTime.Now;
 	    MyCarotTime = MyCarotTime.Add(NewTime - MyLastTime);
 	    MyLastTime = NewTime;
-	    if (Controls.HostForm != null && !Controls.HostForm.HasPopups) {
+	    if (Controls.Host != null && !Controls.Host.HasPopups) {
 		Invalidate(CarotBox);
 	    }
 	    Rendering = true;
@@ -688,7 +688,7 @@ namespace PeldeLia {
 		    Invalidate();
 		}
 		UpdateMenu();
-		Controls.HostForm.ShowPopup(MyMenu, this, new HCPoint(e.X, e.Y));
+		Controls.Host.ShowPopup(MyMenu, this, new HCPoint(e.X, e.Y));
 		Rendering = true;
 	    } else {
 		Rendering = false;
@@ -1478,7 +1478,7 @@ namespace PeldeLia {
 		    case Keys.Menu:
 		    case Keys.Apps:
 			UpdateMenu();
-			Controls.HostForm.ShowPopup(MyMenu, this, new HCPoint(CarotBox.Left, CarotBox.Top + CarotBox.Height / 2));
+			Controls.Host.ShowPopup(MyMenu, this, new HCPoint(CarotBox.Left, CarotBox.Top + CarotBox.Height / 2));
 			break;
 		    case Keys.Tab:
 			if (!ReadOnly && AllowTab) {

@@ -16,6 +16,25 @@ namespace PeldeLia
     }
 
     /// <summary>
+    /// What drawn controls use of the HCForm or HCControlHolder they sit in.
+    /// </summary>
+    public interface IControlHost
+    {
+        bool Rendering { get; set; }
+        bool HasPopups { get; }
+        void ShowPopup(HCPopup NewPop, HCControl From, HCPoint NewLocation);
+        void ShowPopup(HCPopup NewPop, HCRectangle NewBounds, HCPoint NewLocation);
+        void HidePopups();
+        void HideLastPopup();
+        void HidePopupsAfter(HCControl Control);
+        HCGraphics CreateGraphics();
+        HCPoint PointToScreen(HCPoint P);
+        bool InvokeRequired { get; }
+        object Invoke(System.Delegate Method);
+        object Invoke(System.Delegate Method, params object[] Args);
+    }
+
+    /// <summary>
     /// A list shown inside an HCPopupControlHolder.
     /// </summary>
     public interface IPopupControlList

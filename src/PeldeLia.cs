@@ -454,7 +454,7 @@ namespace PeldeLia
                     if (MyHostForm != null)
                     {
                         for (int i = 0; i < MyControls.Count; i++)
-                        { MyHostForm.Controls.Remove(MyControls[i]); }
+                        { ((Control)MyHostForm).Controls.Remove(MyControls[i]); }
                     }
 
                     MyHostForm = value;
@@ -467,7 +467,7 @@ namespace PeldeLia
                     if (MyHostForm != null)
                     {
                         for (int i = 0; i < MyControls.Count; i++)
-                        { value.Controls.Add(MyControls[i]); }
+                        { ((Control)value).Controls.Add(MyControls[i]); }
                     }
                 }
             }
@@ -485,7 +485,7 @@ namespace PeldeLia
                     if (MyHostControl != null)
                     {
                         for (int i = 0; i < MyControls.Count; i++)
-                        { MyHostControl.Controls.Remove(MyControls[i]); }
+                        { ((Control)MyHostControl).Controls.Remove(MyControls[i]); }
                     }
 
                     MyHostControl = value;
@@ -498,18 +498,23 @@ namespace PeldeLia
                     if (MyHostControl != null)
                     {
                         for (int i = 0; i < MyControls.Count; i++)
-                        { value.Controls.Add(MyControls[i]); }
+                        { ((Control)value).Controls.Add(MyControls[i]); }
                     }
                 }
             }
         }
 
+        /// <summary>
+        /// The form or holder these controls sit in, whichever there is.
+        /// </summary>
+        public IControlHost Host { get { return MyHostForm != null ? MyHostForm : MyHostControl; } }
+
         public void Add(BaseControl NewControl)
         {
             MyControls.Add(NewControl);
 
-            if (MyHostForm != null) { MyHostForm.Controls.Add(NewControl); }
-            else if (MyHostControl != null) { MyHostControl.Controls.Add(NewControl); }
+            if (MyHostForm != null) { ((Control)MyHostForm).Controls.Add(NewControl); }
+            else if (MyHostControl != null) { ((Control)MyHostControl).Controls.Add(NewControl); }
         }
         public void Clear()
         {
@@ -519,8 +524,8 @@ namespace PeldeLia
             {
                 BaseControl MyControl = MyControls[i];
                 MyControls.Remove(MyControl);
-                if (MyHostForm != null) { MyHostForm.Controls.Remove(MyControl); }
-                else if (MyHostControl != null) { MyHostControl.Controls.Remove(MyControl); }
+                if (MyHostForm != null) { ((Control)MyHostForm).Controls.Remove(MyControl); }
+                else if (MyHostControl != null) { ((Control)MyHostControl).Controls.Remove(MyControl); }
                 MyControl.Dispose();
             }
             for (int i = MyHCControls.Count - 1; i >= 0; i--)
@@ -536,15 +541,15 @@ namespace PeldeLia
             {
                 BaseControl MyControl = MyControls[i];
                 MyControls.Remove(MyControl);
-                if (MyHostForm != null) { MyHostForm.Controls.Remove(MyControl); }
-                else if (MyHostControl != null) { MyHostControl.Controls.Remove(MyControl); }
+                if (MyHostForm != null) { ((Control)MyHostForm).Controls.Remove(MyControl); }
+                else if (MyHostControl != null) { ((Control)MyHostControl).Controls.Remove(MyControl); }
             }
         }
         public void Remove(BaseControl NewControl)
         {
             MyControls.Remove(NewControl);
-            if (MyHostForm != null) { MyHostForm.Controls.Remove(NewControl); }
-            else if (MyHostControl != null) { MyHostControl.Controls.Remove(NewControl); }
+            if (MyHostForm != null) { ((Control)MyHostForm).Controls.Remove(NewControl); }
+            else if (MyHostControl != null) { ((Control)MyHostControl).Controls.Remove(NewControl); }
         }
 
         public void Add(HCControl NewControl)
@@ -608,8 +613,8 @@ namespace PeldeLia
                 for (int i = 0; i < MyControls.Count; i++)
                 {
                     BaseControl MyControl = MyControls[i];
-                    if (MyHostForm != null) { MyHostForm.Controls.Remove(MyControl); }
-                    else if (MyHostControl != null) { MyHostControl.Controls.Remove(MyControl); }
+                    if (MyHostForm != null) { ((Control)MyHostForm).Controls.Remove(MyControl); }
+                    else if (MyHostControl != null) { ((Control)MyHostControl).Controls.Remove(MyControl); }
                     MyControl.Dispose();
                 }
                 MyControls.Clear();

@@ -162,7 +162,7 @@ namespace PeldeLia.Menus {
       }
     }
     
-    public void ShowSubMenu(HCForm NewHost, HCRectangle VisibleBounds, HCPoint NewLocation) {
+    public void ShowSubMenu(IControlHost NewHost, HCRectangle VisibleBounds, HCPoint NewLocation) {
       if (MySubMenu != null) {
         NewHost.ShowPopup (MySubMenu, VisibleBounds, NewLocation);
       }

@@ -204,10 +204,10 @@ namespace PeldeLia.Menus {
         // Hovering a submenu item opens it after the delay; hovering another row closes deeper
         // popups unless it is the selected row.
         if (IsItemVisible(Item) && Item.Enabled && Item.IsSubMenu) {
-          Controls.HostForm.HidePopupsAfter(this);
+          Controls.Host.HidePopupsAfter(this);
           ShowSubMenu(MyOver);
         } else if (MyCurrentSelected != MyOver) {
-          Controls.HostForm.HidePopupsAfter(this);
+          Controls.Host.HidePopupsAfter(this);
         }
         
         Stop();
@@ -310,11 +310,11 @@ namespace PeldeLia.Menus {
               }
             } else {
               if (keyData.IsEscape) {
-                Controls.HostForm.HidePopups();
+                Controls.Host.HidePopups();
                 return true;
               } else {
                 if (keyData.IsLeft) {
-                  Controls.HostForm.HideLastPopup();
+                  Controls.Host.HideLastPopup();
                   return true;
                 } else {
                   if (keyData.IsRight) {
@@ -364,9 +364,9 @@ namespace PeldeLia.Menus {
           CurrentSelected = Index;
           var R = GetSelectionBox();
           var p = PointToHost(R.Location);
-          Item.ShowSubMenu(Controls.HostForm, new HCRectangle(p.X, p.Y, R.Width, R.Height), PointToHost(new HCPoint(R.Right - 5, R.Top - 1)));
+          Item.ShowSubMenu(Controls.Host, new HCRectangle(p.X, p.Y, R.Width, R.Height), PointToHost(new HCPoint(R.Right - 5, R.Top - 1)));
         } else {
-          Controls.HostForm.HidePopups();
+          Controls.Host.HidePopups();
           if (Item.OnClick != null) {
             Item.OnClick (Item, Item.Id);
           }
@@ -456,7 +456,7 @@ namespace PeldeLia.Menus {
         }
         return true;
       } else if (NewId == "MoveLeft") {
-        Controls.HostForm.HideLastPopup ();
+        Controls.Host.HideLastPopup ();
         return true;
       } else if (NewId == "MoveRight") {
         if (CurrentSelected > -1 && CurrentSelected < MyItems.Count) {
