@@ -75,6 +75,7 @@ namespace Example
                     break;
                 case "Open":
                     OpenFileDialog Open = new OpenFileDialog();
+                    Open.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                     if (Open.ShowDialog(this) == DialogResult.OK)
                         OpenFile(Open.FileName);
                     break;
@@ -83,6 +84,7 @@ namespace Example
                     if (MyFileName == null || NewId == "SaveAs")
                     {
                         SaveFileDialog Save = new SaveFileDialog();
+                        Save.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                         if (Save.ShowDialog(this) != DialogResult.OK) break;
                         MyFileName = Save.FileName;
                     }
