@@ -1991,13 +1991,12 @@ namespace PeldeLia
                 Str = Req.GetResponse().GetResponseStream();
 
                 #region Read Response
-                // The response is read in 128-byte chunks and each chunk is decoded on its own. A
-                // multi-byte UTF-8 character that straddles a chunk boundary is decoded as
-                // separate invalid bytes.
+                // The response is read in 128-byte chunks; the decoder keeps the bytes of a UTF-8
+                // character that straddles a chunk boundary until the rest arrives.
                 byte[] Buffer = new byte[128];
                 int ReadBytes = 0;
 
-                Encoding Encoding2 = System.Text.Encoding.UTF8;
+                Decoder Encoding2 = System.Text.Encoding.UTF8.GetDecoder(); char[] Chars = new char[129];
 
                 HCStringBuilder Sb = new HCStringBuilder();
                 // Read returns 0 only at end of stream. The final zero-length append is harmless.
@@ -2005,7 +2004,7 @@ namespace PeldeLia
                 {
                     ReadBytes = Str.Read(Buffer, 0, 128);
 
-                    Sb.Append(Encoding2.GetString(Buffer, 0, ReadBytes));
+                    Sb.Append(new string(Chars, 0, Encoding2.GetChars(Buffer, 0, ReadBytes, Chars, 0)));
                 } while (ReadBytes > 0);
 
                 Text = Sb.ToString();
@@ -2075,14 +2074,14 @@ namespace PeldeLia
                 byte[] Buffer = new byte[128];
                 int ReadBytes = 0;
 
-                Encoding Encoding2 = System.Text.Encoding.UTF8;
+                Decoder Encoding2 = System.Text.Encoding.UTF8.GetDecoder(); char[] Chars = new char[129];
 
                 HCStringBuilder Sb = new HCStringBuilder();
                 do
                 {
                     ReadBytes = Str.Read(Buffer, 0, 128);
 
-                    Sb.Append(Encoding2.GetString(Buffer, 0, ReadBytes));
+                    Sb.Append(new string(Chars, 0, Encoding2.GetChars(Buffer, 0, ReadBytes, Chars, 0)));
                 } while (ReadBytes > 0);
 
                 Text = Sb.ToString();

@@ -80,8 +80,10 @@ public class HttpTests : IDisposable
     [Fact]
     public void DownloadTextGetsAndPosts()
     {
-        using (var Web = new Server(C => Utf8(C.Request.HttpMethod + " " + C.Request.Url.PathAndQuery + " " + C.Request.ContentType + " " + Read(C.Request))))
+        using (var Web = new Server(C => Utf8(C.Request.Url.AbsolutePath == "/long" ? new string('a', 127) + "ü"
+            : C.Request.HttpMethod + " " + C.Request.Url.PathAndQuery + " " + C.Request.ContentType + " " + Read(C.Request))))
         {
+            Assert.Equal(new string('a', 127) + "ü", Tools.DownloadText(Web.Url + "long"));
             Assert.Equal("GET /page?q=1  ", Tools.DownloadText(Web.Url + "page?q=1"));
             Assert.Equal("POST /form application/x-www-form-urlencoded a=Grüße", Tools.DownloadText(Web.Url + "form", "POST", "a=Grüße"));
             Assert.True(Tools.DownloadText(Web.Url + "s", "GET", null, out int Status).StartsWith("GET /s"));
