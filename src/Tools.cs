@@ -2093,6 +2093,8 @@ namespace PeldeLia
             }
             catch (Exception Err)
             {
+                // A server's error answer comes with the exception, not from GetResponse.
+                if (Res == null && Err is WebException) Res = ((WebException)Err).Response;
                 if (Res != null)
                 {
                     Status = (int)((HttpWebResponse)Res).StatusCode;

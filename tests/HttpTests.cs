@@ -80,14 +80,21 @@ public class HttpTests : IDisposable
     [Fact]
     public void DownloadTextGetsAndPosts()
     {
-        using (var Web = new Server(C => Utf8(C.Request.Url.AbsolutePath == "/long" ? new string('a', 127) + "ü"
-            : C.Request.HttpMethod + " " + C.Request.Url.PathAndQuery + " " + C.Request.ContentType + " " + Read(C.Request))))
+        using (var Web = new Server(C =>
+        {
+            string Path = C.Request.Url.AbsolutePath;
+            if (Path == "/fail") C.Response.StatusCode = 500;
+            return Utf8(Path == "/long" ? new string('a', 127) + "ü"
+                : C.Request.HttpMethod + " " + C.Request.Url.PathAndQuery + " " + C.Request.ContentType + " " + Read(C.Request));
+        }))
         {
             Assert.Equal(new string('a', 127) + "ü", Tools.DownloadText(Web.Url + "long"));
             Assert.Equal("GET /page?q=1  ", Tools.DownloadText(Web.Url + "page?q=1"));
             Assert.Equal("POST /form application/x-www-form-urlencoded a=Grüße", Tools.DownloadText(Web.Url + "form", "POST", "a=Grüße"));
             Assert.True(Tools.DownloadText(Web.Url + "s", "GET", null, out int Status).StartsWith("GET /s"));
             Assert.Equal(200, Status);
+            Assert.ThrowsAny<Exception>(() => Tools.DownloadText(Web.Url + "fail", "GET", null, out Status));
+            Assert.Equal(500, Status);
         }
     }
 
