@@ -117,7 +117,7 @@ namespace PeldeLia
 		{
 			get
 			{
-				return true;
+				return Tools.IsRunningOnMac;
 			}
 		}
 
