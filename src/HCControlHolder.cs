@@ -679,7 +679,9 @@ namespace PeldeLia {
 			AddInvalidate(NewPop.Bounds);
 			Rendering=true;
 		}
-		protected virtual void OnRender(HCEvent e) {}
+		protected virtual void OnRender(HCEvent e) {
+			Utilities.Art.Clear(e.Graphics,Utilities.ArtColors.Control,Controls);
+		}
 		protected override void OnBasePaint(HCEvent RE) {
 			if(Controls!=null) {
 				RE.Graphics.Smooth();
