@@ -180,13 +180,14 @@ namespace PeldeLia {
 			}
 			
 			// The subclass decides in OnBaseClosing. Cancel keeps the window open. Without Destroy
-			// the close is turned into a hide, so the form and its state survive for reuse.
+			// the close of a modeless form is turned into a hide, so the form and its state survive
+			// for reuse. A modal form closes normally: it is hidden, not disposed.
 			HCCancelEvent NewE = new HCCancelEvent();
 			OnBaseClosing(NewE);
 			
 			e.Cancel = NewE.Cancel;
 			if (!NewE.Cancel) {
-				if (!NewE.Destroy) {
+				if (!NewE.Destroy && !Modal) {
 					e.Cancel = true;
 					base.Hide();
 				}

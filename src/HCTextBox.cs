@@ -187,7 +187,13 @@ namespace PeldeLia {
 
 	public TextBoxParseTypes ParseType {
 	    get { return MyParseType; }
-	    set { MyParseType = value; }
+	    set {
+		if (MyParseType != value) {
+		    MyParseType = value;
+		    Parse();
+		    Invalidate();
+		}
+	    }
 	}
 
 	private bool MyCustom;
@@ -336,6 +342,7 @@ namespace PeldeLia {
 	    SelectLine = MyLines.Count - 1;
 	    SelectPos = MyLines[SelectLine].Length;
 	    Invalidate();
+	    AddHistory();
 	}
 
 	public void SelectNone() {
@@ -1723,9 +1730,10 @@ namespace PeldeLia {
 	    ResetTimer();
 	    if (!ReadOnly) {
 		if (AllowKey(e.KeyChar)) {
-		    // Whitespace other than a plain space is not inserted here. Tabs come in through
-		    // ProcessCmdKey when AllowTab is set.
-		    if (e.KeyChar == ' ' || !string.IsNullOrEmpty(e.KeyChar.ToString().Trim())) {
+		    // Whitespace other than a plain space and control characters other than 8 and 127
+		    // (deletions in AddChar) are not inserted here. Tabs come in through ProcessCmdKey
+		    // when AllowTab is set.
+		    if (e.KeyChar == ' ' || e.KeyChar == 8 || e.KeyChar == 127 || (!Char.IsControl(e.KeyChar) && !string.IsNullOrEmpty(e.KeyChar.ToString().Trim()))) {
 			int KeyInt = e.KeyChar;
 			AddChar(KeyInt);
 			Invalidate();

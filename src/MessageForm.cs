@@ -45,7 +45,10 @@ namespace PeldeLia {
       ShowIcon = false;
       if (MyLastButtons != Buttons) {
         ClearDialogButtons();
-        if (MyPrompt != null) Controls.Remove(MyPrompt);
+        if (MyPrompt != null) {
+          Controls.Remove(MyPrompt);
+          MyPrompt = null;
+        }
         switch (Buttons) {
           case MessageBoxButtons.OK:
             AddDefaultDialogButton(DialogButtonTypes.AutoOK);
@@ -97,7 +100,7 @@ namespace PeldeLia {
     protected override void OnResize(EventArgs e) {
       Rendering = false;
       if (MyPrompt != null) {
-        MyPrompt.Bounds = new HCRectangle(InnerBounds.Left + IconSize + Art.Gap * 4, InnerBounds.Height - Art.Gap - Art.PropertyMediumHeight + 2 - Art.DialogButtonHeight, TextWidth, Art.PropertyMediumHeight - 2);
+        MyPrompt.Bounds = new HCRectangle(InnerBounds.Left + IconSize + Art.Gap * 4, InnerBounds.Bottom - Art.Gap - Art.PropertyMediumHeight + 2, TextWidth, Art.PropertyMediumHeight - 2);
       }
       base.OnResize(e);
       Rendering = true;
@@ -145,6 +148,8 @@ namespace PeldeLia {
       Showing = true;
       DialogResult Result = Form.ShowDialog(Parent);
       Showing = false;
+      // The buttons are built again on the next Show, so the default button takes the focus.
+      Form.MyLastButtons = MessageBoxButtons.None;
       if (Form.MyPrompt != null) {
         PromptValue = Form.MyPrompt.Text;
       }

@@ -849,6 +849,10 @@ namespace PeldeLia
             {
                 NewDetails = "Details=" + UrlEncode(NewDetails);
             }
+            else
+            {
+                NewDetails = "";
+            }
 
             string Url = "http://www.Cyratro.example/XML.aspx?Task=Feedback&Message=" + UrlEncode(NewMessage);
 
@@ -1974,8 +1978,7 @@ namespace PeldeLia
                 if (StringToLower(Method) == "post")
                 {
                     UTF8Encoding Encoding = new UTF8Encoding();
-                    // PostData must not be null for POST, or GetBytes throws. The two-argument
-                    // Feedback overload can pass null when NewDetails is null.
+                    // PostData must not be null for POST, or GetBytes throws.
                     byte[] Data = Encoding.GetBytes(PostData);
 
                     Req.Method = "POST";

@@ -18,6 +18,14 @@ public class CoreTests
         var Again = new XmlDocument();
         Again.LoadXml(Doc.ToXML());
         Assert.Equal("Copy", Again.GetElementsByTagName("Word")[1].FirstChild.Value);
+        // A comment keeps the text beside it; the blank text between a comment and an element goes.
+        Again.LoadXml("<a>Hello<!--n--></a>");
+        Assert.Equal("Hello", Again.DocumentElement.InnerText);
+        Again.LoadXml("<a><!--c-->\n  <b/></a>");
+        string Written = Again.ToXML();
+        Again.LoadXml(Written);
+        Assert.Equal(Written, Again.ToXML());
+        Assert.Equal("", Again.DocumentElement.InnerText);
     }
 
     [Fact]

@@ -9,7 +9,7 @@ using WinForms = System.Windows.Forms;
 
 public class DialogTests
 {
-    const int WM_MOUSEMOVE = 0x200, WM_LBUTTONDOWN = 0x201, WM_LBUTTONUP = 0x202, WM_MOUSEWHEEL = 0x20A, WM_CHAR = 0x102;
+    const int WM_MOUSEMOVE = 0x200, WM_LBUTTONDOWN = 0x201, WM_LBUTTONUP = 0x202, WM_MOUSEWHEEL = 0x20A, WM_CHAR = 0x102, WM_KEYDOWN = 0x100, WM_KEYUP = 0x101;
 
     public DialogTests()
     {
@@ -44,6 +44,12 @@ public class DialogTests
         typeof(WinForms.Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Target, new object[] { M });
     }
 
+    static void PressEnter(WinForms.Control Target)
+    {
+        Send(Target, WM_KEYDOWN, 13, 0, 0);
+        Send(Target, WM_KEYUP, 13, 0, 0);
+    }
+
     static void Click(WinForms.Control Target, int X, int Y)
     {
         Send(Target, WM_MOUSEMOVE, 0, X, Y);
@@ -76,9 +82,9 @@ public class DialogTests
     /// Shows a modal window and, from a timer on the same thread, hands the first visible open
     /// form of type T, painted (which lays out its buttons), to Act. A window still open 5 s later
     /// is closed, so the test fails instead of hanging. The toolkit's own windows are disposed
-    /// afterwards.
+    /// afterwards unless Keep is set.
     /// </summary>
-    static R Modal<T, R>(Func<R> Show, Action<T> Act) where T : WinForms.Form
+    static R Modal<T, R>(Func<R> Show, Action<T> Act, bool Keep = false) where T : WinForms.Form
     {
         var Timer = new WinForms.Timer { Interval = 50 };
         T Open = null;
@@ -105,7 +111,7 @@ public class DialogTests
         finally
         {
             Timer.Dispose();
-            if (Open is HCForm)
+            if (Open is HCForm && !Keep)
                 Open.Dispose();
         }
     }
@@ -144,10 +150,10 @@ public class DialogTests
     {
         OnUi(() =>
         {
-            DialogResult Result = Modal<MessageForm, DialogResult>(
-                () => MessageForm.Show("Save changes?", "Test", "Info", MessageBoxButtons.YesNo),
-                Form => ClickButton(Form, "AutoYes"));
-            Assert.Equal(DialogResult.Yes, Result);
+            Func<DialogResult> Ask = () => MessageForm.Show("Save changes?", "Test", "Info", MessageBoxButtons.YesNo);
+            Assert.Equal(DialogResult.No, Modal<MessageForm, DialogResult>(Ask, Form => ClickButton(Form, "AutoNo"), true));
+            // Shown again, Enter answers with the default button.
+            Assert.Equal(DialogResult.Yes, Modal<MessageForm, DialogResult>(Ask, Form => PressEnter(Form)));
         });
     }
 
@@ -156,16 +162,27 @@ public class DialogTests
     {
         OnUi(() =>
         {
+            int PlainHeight = 0;
+            Modal<MessageForm, DialogResult>(() => MessageForm.Show("Done"), Form => { PlainHeight = Form.Height; PressEnter(Form); }, true);
             DialogResult Result = Modal<MessageForm, DialogResult>(
                 () => MessageForm.Show("Name?", "Test", "Info", MessageBoxButtons.OKCancelText),
                 Form =>
                 {
+                    // The box stands below the question, which fills the inner area above it.
+                    HCTextBox Box = Enumerable.Range(0, Form.Controls.Count).Select(I => Form.Controls[I]).OfType<HCTextBox>().Single();
+                    Assert.True(Box.Top >= Form.InnerBounds.Bottom - Box.Height - PeldeLia.Utilities.Art.Gap, "the box covers the question");
                     foreach (char C in "Ann")
                         Send(Form, WM_CHAR, C, 0, 0);
                     ClickButton(Form, "AutoOK");
-                });
+                }, true);
             Assert.Equal(DialogResult.OK, Result);
             Assert.Equal("Ann", MessageForm.PromptValue);
+            // A plain box after the prompt has its own height and closes on Enter.
+            Assert.Equal(DialogResult.OK, Modal<MessageForm, DialogResult>(() => MessageForm.Show("Done"), Form =>
+            {
+                Assert.Equal(PlainHeight, Form.Height);
+                PressEnter(Form);
+            }));
         });
     }
 
@@ -175,14 +192,20 @@ public class DialogTests
         OnUi(() =>
         {
             CharacterForm Picker = CharacterForm.Create();
-            DialogResult Result = Modal<CharacterForm, DialogResult>(Picker.ShowDialog, Form =>
+            using (var Owner = new HCForm(true, true))
             {
-                // The third cell of the first row is code 34.
-                int Cell = (int)(PeldeLia.Utilities.Art.ToolButtonL * 0.6);
-                Click(Form, Form.InnerBounds.Left + Cell * 2 + Cell / 2, Form.InnerBounds.Top + Cell / 2);
-            });
-            Assert.Equal(DialogResult.OK, Result);
-            Assert.Equal(34, Picker.CurrentCharacter);
+                Owner.Show();
+                DialogResult Result = Modal<CharacterForm, DialogResult>(() => Picker.ShowDialog(Owner), Form =>
+                {
+                    // The third cell of the first row is code 34.
+                    int Cell = (int)(PeldeLia.Utilities.Art.ToolButtonL * 0.6);
+                    Click(Form, Form.InnerBounds.Left + Cell * 2 + Cell / 2, Form.InnerBounds.Top + Cell / 2);
+                });
+                Assert.Equal(DialogResult.OK, Result);
+                Assert.Equal(34, Picker.CurrentCharacter);
+                // The window beneath takes input again.
+                Assert.True(Owner.Enabled);
+            }
         });
     }
 

@@ -56,6 +56,8 @@ public class FeedbackTests
             string Text = ReadLog(Log, "Task=Feedback");
             Assert.Contains("POST Task=Feedback Message=hello Account=", Text);
             Assert.Contains(" Details=details", Text);
+            Assert.True(Tools.Feedback(null, "bare", null));
+            Assert.Contains("Message=bare", ReadLog(Log, "Message=bare"));
         });
     }
 

@@ -31,6 +31,10 @@ public class MenuTests
             Assert.Equal("Save", Form.Selected);
             Assert.True(Form.Press(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.E));
             Assert.Equal("Export", Form.Selected);
+            Form.ToolBar.AddCheckMenu("~WordWrap", "Wrap", null, "~File", new ShortcutKey(PeldeLia.Keys.Control, PeldeLia.Keys.W), false, false);
+            bool Wrap = SoftwareSettings.GetBoolean("Wrap", false);
+            Assert.True(Form.Press(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.W));
+            Assert.NotEqual(Wrap, SoftwareSettings.GetBoolean("Wrap", false));
             Form.Selected = null;
             Assert.False(Form.Press(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.J));
             Assert.Null(Form.Selected);

@@ -22,6 +22,18 @@ public class ToolkitTests
         Assert.NotEqual(CharTypes.Word, TypeAt(Parsed, Line, "s ="));
         string Html = "<b>x</b><!-- hidden -->";
         Assert.Equal(CharTypes.HTMLNote, TypeAt(CodeParser.ParseHTML(Html), Html, "hidden"));
+        string Quoted = "s = \"open /* still\";";
+        Assert.Equal(CharTypes.DoubleQuote, TypeAt(CodeParser.ParseScript(Quoted), Quoted, "*"));
+        Assert.Equal(CharTypes.DoubleQuote, TypeAt(CodeParser.ParseHTML(Quoted), Quoted, "*"));
+        // Editing the second line parses from there: an open comment carries in, a closed one does not.
+        var Lines = new List<StringPlus> { new StringPlus("<!-- open"), new StringPlus("still -->") };
+        CodeParser.ParseHTML(Lines, 0, 2);
+        CodeParser.ParseHTML(Lines, 1, 2);
+        Assert.Equal(CharTypes.HTMLNote, Lines[1][0].Type);
+        Lines = new List<StringPlus> { new StringPlus("/* shut */"), new StringPlus("var x") };
+        CodeParser.ParseScript(Lines, 0, 2);
+        CodeParser.ParseScript(Lines, 1, 2);
+        Assert.Equal(CharTypes.Word, Lines[1][0].Type);
     }
 
     [Fact]

@@ -97,14 +97,18 @@ public class WindowTests : IDisposable
 
         public void LoseFocus() => OnDeactivate(EventArgs.Empty);
 
+        public Bitmap Shot()
+        {
+            var Image = new Bitmap(Width, Height);
+            using (Graphics Canvas = Graphics.FromImage(Image))
+                OnPaint(new WF.PaintEventArgs(Canvas, new Rectangle(0, 0, Width, Height)));
+            return Image;
+        }
+
         public Color PixelAt(int X, int Y)
         {
-            using (var Image = new Bitmap(Width, Height))
-            {
-                using (Graphics Canvas = Graphics.FromImage(Image))
-                    OnPaint(new WF.PaintEventArgs(Canvas, new Rectangle(0, 0, Width, Height)));
+            using (Bitmap Image = Shot())
                 return Image.GetPixel(X, Y);
-            }
         }
     }
 
@@ -308,9 +312,19 @@ public class WindowTests : IDisposable
         var Form = new HostForm();
         var Box = new HCTextBox { Bounds = new HCRectangle(20, 60, 300, 30) };
         var Number = new HCTextBox { Bounds = new HCRectangle(20, 110, 300, 30), KeyboardType = KeyboardTypes.Number };
+        // Job 7: code coloured when the parse type comes before the text and when it comes after.
+        var Early = new HCTextBox { Bounds = new HCRectangle(20, 160, 300, 30), ParseType = TextBoxParseTypes.Script, Text = "var s = 'x';" };
+        var Late = new HCTextBox { Bounds = new HCRectangle(20, 200, 300, 30), Text = "var s = 'x';" };
         Form.Controls.Add(Box);
         Form.Controls.Add(Number);
+        Form.Controls.Add(Early);
+        Form.Controls.Add(Late);
         Open(Form);
+        Late.ParseType = TextBoxParseTypes.Script;
+        using (Bitmap Image = Form.Shot())
+            for (int X = 20; X < 320; X++)
+                for (int Y = 0; Y < 30; Y++)
+                    Assert.Equal(Image.GetPixel(X, 160 + Y), Image.GetPixel(X, 200 + Y));
         Form.ClickOn(Box);
         Form.Type("hello");
         using (new Held(Form, WF.Keys.Shift))
@@ -332,6 +346,12 @@ public class WindowTests : IDisposable
             Form.Press(WF.Keys.Control | WF.Keys.Y);
         }
         Assert.Equal("hellolo", Box.Text);
+        Form.Type("!\u001b\u0005");
+        Box.SelectAll();
+        Form.Press(WF.Keys.Delete);
+        using (new Held(Form, WF.Keys.Control))
+            Form.Press(WF.Keys.Control | WF.Keys.Z);
+        Assert.Equal("hellolo!", Box.Text);
         Form.ClickOn(Number);
         Form.Type("4a2");
         Assert.Equal("42", Number.Text);
@@ -452,8 +472,9 @@ public class WindowTests : IDisposable
             Assert.Equal(1, Changes);
             Assert.NotEqual(LightText, ArtColors.GetText(false, false, false));
             Assert.NotEqual(Light, Form.PixelAt(Form.Width / 2, Form.Height / 2));
-            SoftwareSettings.SetString("Interface", null);
+            Assert.Equal("Dark", SoftwareSettings.GetString("Interface", ""));
             ArtColors.SetInterfaceFromName("Light");
+            SoftwareSettings.SetString("Interface", null);
             ArtColors.Load();
             Assert.Equal(Interfaces.Dark, ArtColors.Interface);
         }

@@ -182,6 +182,7 @@ namespace PeldeLia.Menus {
             else if (CheckShortcuts.ContainsKey(NewKey)) {
                 HCMenuItem MyItem = Items[CheckShortcuts[NewKey]];
                 OnCheckMenuPress(MyItem,MyItem.Id);
+                return true;
             }
             else {
                 // Alt followed by 1-9, on either the top row or the numpad, opens the menu of the
@@ -213,6 +214,7 @@ namespace PeldeLia.Menus {
                 }
             }
             OnResize();
+            MyParent.Invalidate();
         }
         private void Art_OnInterfaceSizeChanged() {
             for (int Loop = 0;Loop < MyButtons.Count;Loop++) {

@@ -124,6 +124,7 @@ namespace PeldeLia.Utilities
 
         if (MyInterface == value) return;
         MyInterface = value;
+        SoftwareSettings.SetString("Interface", value.ToString());
         // An enum value other than Dark or Light updates MyInterface but leaves CurrentGUI on the
         // previous theme.
         switch (value)

@@ -109,6 +109,17 @@ namespace PeldeLia.Utilities
 		}
 		#endregion Initializations
 
+		/// <summary>
+		/// The comment type that a line leaves open at its end, or None when its last character is
+		/// no comment or the line ends in the mark that closes that comment.
+		/// </summary>
+		private static CharTypes OpenNote(StringPlus MyLine) {
+			CharTypes MyType = MyLine[MyLine.Length - 1].Type;
+			if (MyType == CharTypes.ComplexNote && !MyLine.ToString().EndsWith("*/")) return MyType;
+			if (MyType == CharTypes.HTMLNote && !MyLine.ToString().EndsWith("-->")) return MyType;
+			return CharTypes.None;
+		}
+
 		#region Public functions
 		/// <summary>
 		/// Parse javascript code
@@ -240,9 +251,7 @@ namespace PeldeLia.Utilities
 			for (int CurLine = StartLine - 1; CurLine > -1 && CurLine < MyLines.Count; CurLine--) {
 				MyLine = MyLines[CurLine];
 				if (MyLine.Length > 0) {
-					// Any other type at the end of that line means a fresh start with no context.
-					if (MyLine[MyLine.Length - 1].Type != CharTypes.ComplexNote) break;
-					MyContext = MyLine[MyLine.Length - 1].Type;
+					MyContext = OpenNote(MyLine);
 					break;
 				}
 			}
@@ -351,6 +360,8 @@ namespace PeldeLia.Utilities
 								} else {
 									MyLine.SetType(CurPos, MyContext);
 								}
+							} else if (MyContext == CharTypes.DoubleQuote || MyContext == CharTypes.SingleQuote || MyContext == CharTypes.SimpleNote) {
+								MyLine.SetType(CurPos, MyContext);
 							} else {
 								MyLine.SetType(CurPos, CharTypes.Symbol);
 							}
@@ -439,8 +450,7 @@ namespace PeldeLia.Utilities
 			for (int CurLine = StartLine - 1; CurLine > -1 && CurLine < MyLines.Count; CurLine--) {
 				MyLine = MyLines[CurLine];
 				if (MyLine.Length > 0) {
-					if (MyLine[MyLine.Length - 1].Type != CharTypes.ComplexNote) break;
-					MyContext = MyLine[MyLine.Length - 1].Type;
+					MyContext = OpenNote(MyLine);
 					break;
 				}
 			}
@@ -526,6 +536,8 @@ namespace PeldeLia.Utilities
 								} else {
 									MyLine.SetType(CurPos, MyContext);
 								}
+							} else if (MyContext == CharTypes.DoubleQuote || MyContext == CharTypes.SingleQuote || MyContext == CharTypes.SimpleNote) {
+								MyLine.SetType(CurPos, MyContext);
 							} else {
 								MyLine.SetType(CurPos, CharTypes.Symbol);
 							}
@@ -642,13 +654,11 @@ namespace PeldeLia.Utilities
 			CharTypes MyContext = CharTypes.None;
 			CharTypes MyFinalContext = CharTypes.None;
 			bool IsAttributeName = false;
-			// Only a ComplexNote line end carries in, and this parser never sets that type, so
-			// each range starts with no context unless that type came from elsewhere.
+			// Only an unclosed comment, seen as a last character typed HTMLNote, carries in.
 			for (int CurLine = StartLine - 1; CurLine > -1 && CurLine < MyLines.Count; CurLine--) {
 				MyLine = MyLines[CurLine];
 				if (MyLine.Length > 0) {
-					if (MyLine[MyLine.Length - 1].Type != CharTypes.ComplexNote) break;
-					MyContext = MyLine[MyLine.Length - 1].Type;
+					MyContext = OpenNote(MyLine);
 					break;
 				}
 			}
@@ -822,8 +832,7 @@ namespace PeldeLia.Utilities
 			for (int CurLine = StartLine - 1; CurLine > -1 && CurLine < MyLines.Count; CurLine--) {
 				MyLine = MyLines[CurLine];
 				if (MyLine.Length > 0) {
-					if (MyLine[MyLine.Length - 1].Type != CharTypes.ComplexNote) break;
-					MyContext = MyLine[MyLine.Length - 1].Type;
+					MyContext = OpenNote(MyLine);
 					break;
 				}
 			}

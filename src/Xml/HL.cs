@@ -732,13 +732,20 @@ namespace PeldeLia.Xml
 
         public void AppendChild(XmlNode NewNode)
         {
-            if (MyFirstChild == null)
+            if (!NewNode.IsText && !NewNode.IsComment && MyFirstChild != null && !HasChildren)
             {
-                MyFirstChild = NewNode;
-                MyLastChild = NewNode;
-                NewNode.SetPosition(null, this, null);
+                // The text gathered before the first element child is dropped. Comments stay.
+                XmlNode Node = MyFirstChild;
+                MyFirstChild = null;
+                MyLastChild = null;
+                while (Node != null)
+                {
+                    XmlNode Next = Node.NextSibling;
+                    if (!Node.IsText) AppendChild(Node);
+                    Node = Next;
+                }
             }
-            else if (!NewNode.IsText && (MyFirstChild == MyLastChild) && MyFirstChild.IsText)
+            if (MyFirstChild == null)
             {
                 MyFirstChild = NewNode;
                 MyLastChild = NewNode;
