@@ -34,6 +34,7 @@ namespace Example
     {
         private HCTextBox MyText = new HCTextBox();
         private string MyFileName;
+        private string MyQuery;
 
         public MainForm()
             : base(true, true)
@@ -51,6 +52,8 @@ namespace Example
             ToolBar.AddCheckMenu("~WordWrap", "WordWrap", null, "~Edit", new ShortcutKey(Keys.Control, Keys.W), true, false);
             ToolBar.Add(CommonMenus.Preferences, "~Edit");
             ToolBar.AddSearch(true);
+            ToolBar.OnSearch += new IntObjectString(ToolBar_OnSearch);
+            ToolBar.OnShowSearch += new VObjectInt(ToolBar_OnShowSearch);
             ToolBar.AddHelp(true, false, false, false, false);
             MyText.Multiline = true;
             Controls.Add(MyText);
@@ -92,6 +95,37 @@ namespace Example
                     AddRecent(MyFileName);
                     break;
             }
+        }
+
+        /// <summary>
+        /// The number of matches of the query in the text, found without regard to case.
+        /// </summary>
+        private int ToolBar_OnSearch(object Value1, string Value2)
+        {
+            MyQuery = Value2;
+            int Count = 0;
+            for (int i = FindMatch(0); i >= 0; i = FindMatch(i + 1))
+                Count++;
+            return Count;
+        }
+
+        /// <summary>
+        /// Selects match number Value2, counted from 1, in the text box.
+        /// </summary>
+        private void ToolBar_OnShowSearch(object Value1, int Value2)
+        {
+            int Start = -1;
+            for (int i = 0; i < Value2; i++)
+                Start = FindMatch(Start + 1);
+            MyText.Focus();
+            MyText.SelectionStart = Start;
+            MyText.SelectionLength = MyQuery.Length;
+        }
+
+        private int FindMatch(int From)
+        {
+            if (string.IsNullOrEmpty(MyQuery)) return -1;
+            return MyText.Text.IndexOf(MyQuery, From, StringComparison.OrdinalIgnoreCase);
         }
 
         protected override void OnToolBarSelectRecent(object Value1, string Value2)
