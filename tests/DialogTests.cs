@@ -57,22 +57,9 @@ public class DialogTests
         Send(Target, WM_LBUTTONUP, 0, X, Y);
     }
 
-    static HCButton FindButton(HCControlList List, string Id)
-    {
-        for (int I = 0; I < List.Count; I++)
-        {
-            if (List[I] is HCButton Button && Button.Id == Id)
-                return Button;
-            HCButton Inner = FindButton(List[I].Controls, Id);
-            if (Inner != null)
-                return Inner;
-        }
-        return null;
-    }
-
     static void ClickButton(HCForm Form, string Id)
     {
-        HCButton Button = FindButton(Form.Controls, Id);
+        HCButton Button = (HCButton)WindowTests.Find(Form.Controls, C => C is HCButton B && B.Id == Id);
         Assert.True(Button.Width > 0, Id + " is not laid out");
         HCPoint P = Button.PointToHost(new HCPoint(Button.Width / 2, Button.Height / 2));
         Click(Form, P.X, P.Y);
@@ -169,7 +156,7 @@ public class DialogTests
                 Form =>
                 {
                     // The box stands below the question, which fills the inner area above it.
-                    HCTextBox Box = Enumerable.Range(0, Form.Controls.Count).Select(I => Form.Controls[I]).OfType<HCTextBox>().Single();
+                    HCTextBox Box = (HCTextBox)WindowTests.Find(Form.Controls, C => C is HCTextBox);
                     Assert.True(Box.Top >= Form.InnerBounds.Bottom - Box.Height - PeldeLia.Utilities.Art.Gap, "the box covers the question");
                     foreach (char C in "Ann")
                         Send(Form, WM_CHAR, C, 0, 0);

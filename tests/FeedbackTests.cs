@@ -1,6 +1,4 @@
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using PeldeLia;
 using PeldeLia.Stubs;
@@ -74,11 +72,7 @@ public class FeedbackTests
     [Fact]
     public void FeedbackFailsWithNothingOnTheProxyPort()
     {
-        var Free = new TcpListener(IPAddress.Loopback, 0);
-        Free.Start();
-        int Port = ((IPEndPoint)Free.LocalEndpoint).Port;
-        Free.Stop();
-        UseProxy(Port);
+        UseProxy(HttpTests.FreePort());
         try
         {
             Assert.False(Tools.Feedback(null, "hello", "details"));

@@ -52,7 +52,7 @@ public class HttpTests : IDisposable
         }
     }
 
-    static int FreePort()
+    internal static int FreePort()
     {
         var Free = new TcpListener(IPAddress.Loopback, 0);
         Free.Start();

@@ -196,7 +196,7 @@ public class WindowTests : IDisposable
         return Form;
     }
 
-    static HCControl Find(HCControlList List, Func<HCControl, bool> Match)
+    internal static HCControl Find(HCControlList List, Func<HCControl, bool> Match)
     {
         for (int i = 0; i < List.Count; i++)
         {
