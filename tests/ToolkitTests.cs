@@ -22,6 +22,8 @@ public class ToolkitTests
         Assert.NotEqual(CharTypes.Word, TypeAt(Parsed, Line, "s ="));
         string Html = "<b>x</b><!-- hidden -->";
         Assert.Equal(CharTypes.HTMLNote, TypeAt(CodeParser.ParseHTML(Html), Html, "hidden"));
+        string Starred = "<!-- a */ b -->";
+        Assert.Equal(CharTypes.HTMLNote, TypeAt(CodeParser.ParseHTML(Starred), Starred, "b"));
         string Quoted = "s = \"open /* still\";";
         Assert.Equal(CharTypes.DoubleQuote, TypeAt(CodeParser.ParseScript(Quoted), Quoted, "*"));
         Assert.Equal(CharTypes.DoubleQuote, TypeAt(CodeParser.ParseHTML(Quoted), Quoted, "*"));

@@ -282,7 +282,14 @@ public class WindowTests : IDisposable
         var Shown = new List<int>();
         Form.ToolBar.OnSearch += (Sender, Query) => { Queries.Add(Query); return Query == "cat" ? 3 : 0; };
         Form.ToolBar.OnShowSearch += (Sender, Index) => Shown.Add(Index);
-        Open(Form);
+        Form.ToolBar.Add(CommonMenus.Save, "~File");
+        Form.ToolBar.Add(CommonMenus.Undo, "~Edit");
+        Form.ToolBar.AddHelp(true, false, false, false, false);
+        Form.Bounds = new HCRectangle(40, 40, 800, 600);
+        Open(Form, false);
+        // Menus too wide for the title row of an 800 px window sit in a row below the title.
+        Assert.False(Form.IsMenuTitle);
+        Assert.True(Form.ToolBar.GetSearchBounds().Y >= SystemInformation.TitleHeight);
         HCControl Box = Find(Form.Controls, C => C is HCTextBox);
         Form.ClickOn(Box);
         Form.Type("cat");

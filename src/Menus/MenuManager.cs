@@ -104,6 +104,8 @@ namespace PeldeLia.Menus
 				// Temp is the form border thickness. It is used as the menu bar's top offset when
 				// the menu sits in the title area, and it is subtracted from the width below.
 				int Temp=SystemInformation.GetFormBorder(MyForm.IsMaximized);
+				// The bar is laid out at the box's width first, so that IsMenuTitle measures it in one row.
+				MyMenuBar.Width=Box.Width-Temp;
 				if (MyForm.IsMenuTitle)
 				{
 					if (Tools.IsRunningOnMac)

@@ -527,7 +527,7 @@ namespace PeldeLia.Utilities
 							}
 							break;
 						case '*':
-							if (MyContext == CharTypes.ComplexNote || MyContext == CharTypes.HTMLNote) {
+							if (MyContext == CharTypes.ComplexNote) {
 								if (CurPos + 1 < MyLine.Length && MyLine[CurPos + 1].Value == '/') {
 									MyLine.SetType(CurPos, MyContext);
 									MyLine.SetType(CurPos + 1, MyContext);
@@ -536,7 +536,7 @@ namespace PeldeLia.Utilities
 								} else {
 									MyLine.SetType(CurPos, MyContext);
 								}
-							} else if (MyContext == CharTypes.DoubleQuote || MyContext == CharTypes.SingleQuote || MyContext == CharTypes.SimpleNote) {
+							} else if (MyContext == CharTypes.DoubleQuote || MyContext == CharTypes.SingleQuote || MyContext == CharTypes.SimpleNote || MyContext == CharTypes.HTMLNote) {
 								MyLine.SetType(CurPos, MyContext);
 							} else {
 								MyLine.SetType(CurPos, CharTypes.Symbol);
