@@ -1055,7 +1055,7 @@ namespace PeldeLia
             bool MyHit = false;
             // While a popup is open and its active control accepts the wheel, the wheel goes to
             // that control regardless of mouse position.
-            if (MyPopups.Count > 0 && GetActiveControl().AllowWheel)
+            if (MyPopups.Count > 0 && GetActiveControl() != null && GetActiveControl().AllowWheel)
             {
                 GetActiveControl().OnMouseWheel(re);
                 MyHit = true;

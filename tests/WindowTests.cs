@@ -97,6 +97,8 @@ public class WindowTests : IDisposable
 
         public void LoseFocus() => OnDeactivate(EventArgs.Empty);
 
+        public void Wheel(int X, int Y, int Delta) => OnMouseWheel(new WF.MouseEventArgs(WF.MouseButtons.None, 0, X, Y, Delta));
+
         public Bitmap Shot()
         {
             var Image = new Bitmap(Width, Height);
@@ -426,6 +428,21 @@ public class WindowTests : IDisposable
         Form.Press(WF.Keys.Escape);
         Assert.False(Form.HasPopups);
         Assert.Single(Chosen);
+    }
+
+    // Job 10: a popup that shows only a plain control still lets the wheel through.
+    [Fact]
+    public void WheelReachesTheWindowWhilePopupsScroll()
+    {
+        var Form = Open(new HostForm());
+        var Scroll = new ScrollControl { Bounds = new HCRectangle(260, 120, 200, 200), Control = new HCControl { Size = new HCSize(150, 1000) } };
+        Form.Controls.Add(Scroll);
+        var Popup = new HCPopup { Control = new HCControl() };
+        Form.ShowPopup(Popup, new HCRectangle(), new HCPoint(40, 60));
+        HCPoint Middle = Scroll.PointToHost(new HCPoint(50, 50));
+        Form.Wheel(Middle.X, Middle.Y, -120);
+        Assert.Equal(50, Scroll.VerticalValue);
+        Assert.True(Form.HasPopups);
     }
 
     // Job 13
