@@ -143,8 +143,8 @@ namespace PeldeLia
         /// </summary>
         public override void OnRender(HCEvent e)
         {
-            bool Dim = !FindForm().Focused;
             HCForm MyForm = FindForm();
+            bool Dim = MyForm == null || !MyForm.Focused;
 
             // On Mac, the button is drawn as a fixed 12px circle, whatever the button size.
             if (Tools.IsRunningOnMac)
@@ -208,7 +208,7 @@ namespace PeldeLia
 
                 // The close button on a form with no owner uses its own red press and hover
                 // colors.
-                if (MyForm.Owner == null && MySymbol == Symbols.RoundClose)
+                if ((MyForm == null || MyForm.Owner == null) && MySymbol == Symbols.RoundClose)
                 {
 
                     if (Press)
@@ -219,7 +219,7 @@ namespace PeldeLia
                     {
                         e.Graphics.Clear(MyCloseOverColor);
                     }
-                    else if (MyForm.Owner == null)
+                    else if (MyForm == null || MyForm.Owner == null)
                     {
                         e.Graphics.Clear(ArtColors.Control);
                     }
@@ -247,7 +247,7 @@ namespace PeldeLia
                     {
                         e.Graphics.Clear(ArtColors.Over);
                     }
-                    else if (MyForm.Owner == null)
+                    else if (MyForm == null || MyForm.Owner == null)
                     {
                         e.Graphics.Clear(ArtColors.Control);
                     }
@@ -259,9 +259,9 @@ namespace PeldeLia
 
                     // The top border line is drawn only when the form is not maximized. It is a
                     // little lighter for forms that have an owner.
-                    if (!MyForm.IsMaximized)
+                    if (MyForm == null || !MyForm.IsMaximized)
                     {
-                        if (MyForm.Owner == null)
+                        if (MyForm == null || MyForm.Owner == null)
                         {
                             e.Graphics.DrawLine(ArtColors.CurrentGUI.GetPen(200), 0, 0, Width, 0);
                         }
