@@ -141,10 +141,10 @@ namespace PeldeLia {
       return Show(Parent.Controls.HostForm, NewText, NewTitle, Icon, Buttons);
     }
     public static DialogResult Show(HCForm Parent, string NewText, string NewTitle, string Icon, MessageBoxButtons Buttons) {
-      MessageForm Form = Create(NewText, NewTitle, Icon, Buttons);
       if (Showing) {
         return DialogResult.Cancel;
       }
+      MessageForm Form = Create(NewText, NewTitle, Icon, Buttons);
       Showing = true;
       DialogResult Result = Form.ShowDialog(Parent);
       Showing = false;

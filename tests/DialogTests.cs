@@ -138,7 +138,13 @@ public class DialogTests
         OnUi(() =>
         {
             Func<DialogResult> Ask = () => MessageForm.Show("Save changes?", "Test", "Info", MessageBoxButtons.YesNo);
-            Assert.Equal(DialogResult.No, Modal<MessageForm, DialogResult>(Ask, Form => ClickButton(Form, "AutoNo"), true));
+            Assert.Equal(DialogResult.No, Modal<MessageForm, DialogResult>(Ask, Form =>
+            {
+                // A second message while this one is open is refused and leaves this one as it is.
+                Assert.Equal(DialogResult.Cancel, MessageForm.Show("Other"));
+                Assert.Equal("Test", Form.Text);
+                ClickButton(Form, "AutoNo");
+            }, true));
             // Shown again, Enter answers with the default button.
             Assert.Equal(DialogResult.Yes, Modal<MessageForm, DialogResult>(Ask, Form => PressEnter(Form)));
         });
