@@ -618,10 +618,10 @@ namespace PeldeLia
         public void Refresh(int NewParentWidth, int NewParentHeight)
         {
             double CellSize = Art.ToolButtonL * 0.6;
-            // This column count rounds up, while the drawing code rounds down, so the height
-            // computed here can differ from the rows actually drawn.
-            int ShowSize = (int)Math.Ceiling((NewParentWidth - SystemInformation.VerticalScrollBarWidth) / CellSize);
-            int MaxSize = (int)Math.Ceiling((Max - 32) / (double)ShowSize);
+            // The columns are counted as the drawing code counts them, over the width this
+            // list is given, so the height covers every row drawn.
+            int ShowSize = (int)Math.Floor(NewParentWidth / (double)(int)CellSize);
+            int MaxSize = (int)Math.Ceiling((Max - 31) / (double)ShowSize);
 
             // The height is the row count times the whole-pixel cell size. This makes the scroll
             // range cover codes 32 to Max.

@@ -196,6 +196,19 @@ public class DialogTests
                 });
                 Assert.Equal(DialogResult.OK, Result);
                 Assert.Equal(34, Picker.CurrentCharacter);
+                // Widened and scrolled to the end, the last character's cell is in view and can be clicked.
+                Picker = CharacterForm.Create();
+                Result = Modal<CharacterForm, DialogResult>(() => Picker.ShowDialog(Owner), Form =>
+                {
+                    Form.SetInnerSize(new HCSize(276, 300));
+                    var Scroll = (ScrollControl)WindowTests.Find(Form.Controls, C => C is ScrollControl);
+                    Scroll.VerticalValue = Scroll.VerticalMax;
+                    int Cell = (int)(PeldeLia.Utilities.Art.ToolButtonL * 0.6), Columns = Scroll.Control.Width / Cell;
+                    HCPoint Last = Scroll.Control.PointToHost(new HCPoint((65500 % Columns) * Cell + Cell / 2, (65500 / Columns) * Cell + Cell / 2));
+                    Click(Form, Last.X, Last.Y);
+                });
+                Assert.Equal(DialogResult.OK, Result);
+                Assert.Equal(65532, Picker.CurrentCharacter);
                 // The window beneath takes input again.
                 Assert.True(Owner.Enabled);
             }
