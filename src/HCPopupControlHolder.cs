@@ -130,13 +130,13 @@ namespace PeldeLia
       {
         TempHeight = ((IPopupControlList)MyControl).GetPreferredHeight(Width);
       }
-      // When the list overflows, the scroll range is the excess height, then the list is measured
-      // again at the width left beside the scroll bar.
+      // When the list overflows, it is measured again at the width left beside the scroll bar,
+      // and the scroll range is the excess of that height.
       if (MyControl != null && TempHeight > Height)
       {
-        MyScroll.Maximum = TempHeight - Height;
         MyScroll.Visible = true;
         TempHeight = ((IPopupControlList)MyControl).GetPreferredHeight(Width - Tools.VScrollWidth);
+        MyScroll.Maximum = TempHeight - Height;
       }
       else
       {

@@ -430,7 +430,17 @@ public class WindowTests : IDisposable
         Assert.Single(Chosen);
     }
 
-    // Job 10: a popup that shows only a plain control still lets the wheel through.
+    /// <summary>A host's popup list whose rows wrap, so it grows as it narrows.</summary>
+    class WrappingList : HCControl, IPopupControlList
+    {
+        public event VObject OnSelectionChanged { add { } remove { } }
+        public event VString OnSelect { add { } remove { } }
+        public HCRectangle GetSelectionBox() => new HCRectangle();
+        public int GetPreferredHeight(int Width) => 20000 / Width;
+    }
+
+    // Job 10: a popup that shows only a plain control still lets the wheel through; a popup list
+    // that grows beside its scroll bar scrolls to its last row.
     [Fact]
     public void WheelReachesTheWindowWhilePopupsScroll()
     {
@@ -443,6 +453,13 @@ public class WindowTests : IDisposable
         Form.Wheel(Middle.X, Middle.Y, -120);
         Assert.Equal(50, Scroll.VerticalValue);
         Assert.True(Form.HasPopups);
+
+        var Holder = new HCPopupControlHolder { Bounds = new HCRectangle(0, 0, 100, 100) };
+        var List = new WrappingList();
+        Holder.Control = List;
+        var Bar = (ScrollPlus)Find(Holder.Controls, C => C is ScrollPlus);
+        Bar.Value = Bar.Maximum;
+        Assert.Equal(Holder.Height, List.Bottom);
     }
 
     // Job 13
