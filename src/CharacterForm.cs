@@ -48,8 +48,10 @@ namespace PeldeLia
         /// </summary>
         static void MyForm_Disposed(object sender, EventArgs e)
         {
-            // This only drops the reference, so the next Create call starts over with a new
-            // window.
+            // This drops the static handlers and the reference, so the disposed window is let go
+            // and the next Create call starts over with a new window.
+            DrarevexSettings.OnLanguageChanged -= MyForm.DrarevexSettings_OnLanguageChanged;
+            Art.OnInterfaceSizeChanged -= MyForm.Art_OnInterfaceSizeChanged;
             MyForm = null;
         }
 

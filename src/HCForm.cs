@@ -1097,9 +1097,11 @@ namespace PeldeLia
                 MyControls.Dispose();
                 MyControls = null;
             }
-            // The interface handler is removed so the static event does not keep a disposed form
-            // reachable.
+            // The interface and render handlers are removed so the static events do not keep a
+            // disposed form reachable.
             ArtColors.OnInterfaceChanged -= new VEmpty(ArtColors_OnInterfaceChanged);
+            DrarevexSettings.OnStartRender -= new VEmpty(OnStartRender);
+            DrarevexSettings.OnEndRender -= new VEmpty(OnEndRender);
             base.Dispose(disposing);
         }
 

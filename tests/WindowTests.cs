@@ -249,6 +249,28 @@ public class WindowTests : IDisposable
         Assert.Equal(Moved, Open(new PlacedForm(), false).Bounds);
     }
 
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    static WeakReference OpenAndDispose()
+    {
+        var Form = new HostForm();
+        Form.Show();
+        WF.Application.DoEvents();
+        Form.Dispose();
+        WF.Application.DoEvents();
+        return new WeakReference(Form);
+    }
+
+    // Job 1: a window disposed over the life of the program is let go.
+    [Fact]
+    public void DisposedWindowIsLetGo()
+    {
+        WeakReference Disposed = OpenAndDispose();
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+        GC.Collect();
+        Assert.False(Disposed.IsAlive);
+    }
+
     // Job 2
     [Fact]
     public void ClickReachesTheControlUnderThePointAndTabCyclesFocus()
