@@ -531,7 +531,7 @@ namespace PeldeLia
 
 
             // A point right of the last full column maps to no character.
-            if (X > ShowSize * Size)
+            if (X >= ShowSize * Size)
             {
                 return -1;
             }

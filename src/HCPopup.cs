@@ -55,9 +55,8 @@ namespace PeldeLia
         public override void OnMouseDown(HCMouseEvent e)
         {
             // A click inside the margin band, including the shadow area, hides all pop-ups instead
-            // of focusing. The bottom test uses MarginTop, so the bottom band is 3 pixels rather
-            // than 12.
-            if (e.X<=MarginLeft || e.Y<=MarginTop || e.X>=Width-MarginRight || e.Y>=Height-MarginTop)
+            // of focusing.
+            if (e.X<=MarginLeft || e.Y<=MarginTop || e.X>=Width-MarginRight || e.Y>=Height-MarginBottom)
             {
                 Controls.Host.HidePopups();
                 return;

@@ -82,6 +82,7 @@ namespace PeldeLia
         public void Measure(HCGraphics Canvas)
         {
             MyTextSize = new HCSizeD();
+            MyTitleSize = new HCSizeD();
             int TextH = 0;
             if (!MyTitle.IsEmpty)
             {
