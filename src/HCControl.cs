@@ -176,7 +176,8 @@ namespace PeldeLia
 		public void DoDragDrop(object Drag, DragDropEffects Effect, HCControl DragScroll)
 		{
 			MyGrab = false;
-			Controls.HostForm.DoDragDrop(Drag,Effect,DragScroll);
+			if(Controls.HostForm!=null)
+				Controls.HostForm.DoDragDrop(Drag,Effect,DragScroll);
 		}
 		public bool SelectAnyControl()
 		{
@@ -272,6 +273,7 @@ namespace PeldeLia
 		public HCRectangle RectangleToScreen(HCRectangle R)
 		{
 			HCPoint P = PointToHost(R.Location);
+			if(Controls==null || Controls.Host==null) return new HCRectangle(P, R.Size);
 			return new HCRectangle(Controls.Host.PointToScreen(P), R.Size);
 		}
 		private HCRectangle OldBounds;
@@ -653,7 +655,7 @@ namespace PeldeLia
 		public bool Visible
 		{
 			get {return MyVisible;}
-			set {if(MyVisible!=value) {MyVisible = value; Invalidate();}}
+			set {if(MyVisible!=value) {if(MyVisible) Invalidate(); MyVisible = value; Invalidate();}}
 		}
 		public bool Enabled
 		{

@@ -272,6 +272,24 @@ public class WindowTests : IDisposable
         Assert.True(Second.Focused && !First.Focused);
     }
 
+    // Job 2: hiding a control repaints the area it leaves; a control on no window maps rectangles
+    // by its own offsets and starts no drag.
+    [Fact]
+    public void HiddenControlIsRepaintedAwayAndALooseControlNeedsNoWindow()
+    {
+        var Form = new HostForm();
+        HCButton Button = NewButton("Go", 20, 60);
+        Form.Controls.Add(Button);
+        Open(Form);
+        var Repainted = new List<Rectangle>();
+        Form.Invalidated += (Sender, E) => Repainted.Add(E.InvalidRect);
+        Button.Visible = false;
+        Assert.Contains(Repainted, R => R.Contains(new Rectangle(20, 60, 100, 30)));
+        var Loose = new HCControl { Bounds = new HCRectangle(10, 20, 30, 40) };
+        Assert.Equal(new HCRectangle(15, 26, 7, 8), Loose.RectangleToScreen(new HCRectangle(5, 6, 7, 8)));
+        Loose.DoDragDrop("text", DragDropEffects.Copy, Loose);
+    }
+
     // Job 5
     [Fact]
     public void SearchBoxReportsTheQueryAndStepsThroughHitsWrapping()
