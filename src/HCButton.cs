@@ -28,6 +28,11 @@ namespace PeldeLia {
             DrarevexSettings.OnLanguageChanged += DrarevexSettings_OnLanguageChanged;
         }
 
+        public override void Dispose() {
+            DrarevexSettings.OnLanguageChanged -= DrarevexSettings_OnLanguageChanged;
+            base.Dispose();
+        }
+
         /// <summary>
         /// Setting a new value forces an immediate repaint so the bar updates while a long
         /// operation runs on the calling thread.

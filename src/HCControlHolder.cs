@@ -218,6 +218,8 @@ namespace PeldeLia {
 			Rendering=true;
 		}
 		protected override void Dispose(bool disposing) {
+			DrarevexSettings.OnStartRender-=OnStartRender;
+			DrarevexSettings.OnEndRender-=OnEndRender;
 			if(MyTipTimer!=null) {
 				MyTipTimer.Dispose();
 				MyTipTimer=null;

@@ -358,6 +358,7 @@ namespace PeldeLia {
 	}
 
 	public override void Dispose() {
+	    Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
 	    if (MyTimer != null) {
 		MyTimer.Dispose();
 		MyTimer = null;

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using PeldeLia;
@@ -288,6 +290,26 @@ public class WindowTests : IDisposable
         var Loose = new HCControl { Bounds = new HCRectangle(10, 20, 30, 40) };
         Assert.Equal(new HCRectangle(15, 26, 7, 8), Loose.RectangleToScreen(new HCRectangle(5, 6, 7, 8)));
         Loose.DoDragDrop("text", DragDropEffects.Copy, Loose);
+    }
+
+    // Jobs 3, 6 and 9: the controls of a closed window leave the toolkit's shared events.
+    [Fact]
+    public void ClosedWindowsControlsLeaveTheSharedEvents()
+    {
+        var Form = new HostForm();
+        var Controls = new object[] { NewButton("Go", 20, 60), new HCTextBox(), new HCControlHolder() };
+        Form.Controls.Add((HCButton)Controls[0]);
+        Form.Controls.Add((HCTextBox)Controls[1]);
+        Form.Controls.Add((HCControlHolder)Controls[2]);
+        Open(Form).Dispose();
+        foreach (FieldInfo Event in new[] { typeof(DrarevexSettings), typeof(Art) }
+            .SelectMany(T => T.GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+            .Where(F => F.Name.StartsWith("On") && F.FieldType.IsSubclassOf(typeof(Delegate))))
+        {
+            var Handlers = (Delegate)Event.GetValue(null);
+            if (Handlers != null)
+                Assert.DoesNotContain(Handlers.GetInvocationList(), H => Controls.Contains(H.Target));
+        }
     }
 
     // Job 5
