@@ -211,7 +211,7 @@ namespace PeldeLia {
                 if (!Hold)
                     Pressed = false;
                 else
-                    MyHoldValue = !HoldValue;
+                    HoldValue = !HoldValue;
                 if (Click != null)
                     Click(this);
                 Invalidate();

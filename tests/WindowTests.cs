@@ -428,6 +428,13 @@ public class WindowTests : IDisposable
         Form.ClickOn(Hold);
         Assert.False(Hold.HoldValue);
         Assert.Equal(2, HoldClicks);
+        // Return toggles it too, and toggled off it is drawn released again.
+        Color Released = Form.PixelAt(145, 65);
+        Form.Press(WF.Keys.Return);
+        Assert.True(Hold.HoldValue);
+        Form.Press(WF.Keys.Return);
+        Assert.False(Hold.HoldValue);
+        Assert.Equal(Released, Form.PixelAt(145, 65));
     }
 
     // Job 10
