@@ -859,7 +859,7 @@ namespace PeldeLia {
 	    if (MyPressedClear) {
 		MyPressedClear = false;
 		if (MyOverClear) {
-		    Text = "";
+		    SetText(new StringPlus(""), true);
 		    MyOverClear = false;
 		    Cursor = HCCursor.IBeam;
 		    AddedText = true;
@@ -1672,7 +1672,7 @@ namespace PeldeLia {
 			}
 			break;
 		    case KeyboardTypes.EMail:
-			if (!Char.IsLetterOrDigit(NewKey) && NewKey != '@' && NewKey != '-' && NewKey != '_') {
+			if (!Char.IsLetterOrDigit(NewKey) && NewKey != '@' && NewKey != '-' && NewKey != '_' && NewKey != '.') {
 			    return false;
 			}
 			break;

@@ -399,9 +399,21 @@ public class WindowTests : IDisposable
         using (new Held(Form, WF.Keys.Control))
             Form.Press(WF.Keys.Control | WF.Keys.Z);
         Assert.Equal("hellolo!", Box.Text);
+        // The clear button empties the box as one step that Undo takes back.
+        Box.AllowClear = true;
+        int Size = Art.PropertyMediumHeight / 2;
+        HCPoint Clear = Box.PointToHost(new HCPoint(Box.Width - Size, Box.Height / 2));
+        Form.ClickAt(Clear.X, Clear.Y);
+        Assert.Equal("", Box.Text);
+        Box.Undo();
+        Assert.Equal("hellolo!", Box.Text);
         Form.ClickOn(Number);
         Form.Type("4a2");
         Assert.Equal("42", Number.Text);
+        Number.Text = "";
+        Number.KeyboardType = KeyboardTypes.EMail;
+        Form.Type("ann.lee@mail.com");
+        Assert.Equal("ann.lee@mail.com", Number.Text);
     }
 
     // Job 9
