@@ -248,7 +248,7 @@ namespace PeldeLia {
 
 
 	private void CheckShowScrollbar(int X, int Y) {
-	    ShowScrollbar = Multiline && Enabled & Visible && (Focused || (X >= 0 && Y >= 0 && X < Width && Y < Width));
+	    ShowScrollbar = Multiline && Enabled & Visible && (Focused || (X >= 0 && Y >= 0 && X < Width && Y < Height));
 	    if (ShowScrollbar && X >= Width - 3 - SystemInformation.VerticalScrollBarWidth / 2) {
 		if (GetLineHeight() * MyLines.Count > Height - 4) {
 		    Cursor = HCCursor.Hand;
@@ -824,7 +824,7 @@ namespace PeldeLia {
 		    }
 		} else if (AllowClear & !ReadOnly & Enabled && (Focused || MyOver)) {
 		    if (Text.Length > 0) {
-			int Size = (int)(Art.PropertySmallHeight * 0.5F);
+			int Size = (int)(Art.PropertyMediumHeight * 0.5F);
 			HCRectangle ClearButton = new HCRectangle(Width - Size - Size / 2, Size / 2, Size, Size);
 			if (Height < Art.PropertyMediumHeight) {
 			    ClearButton = new HCRectangle(Width - Size - Size / 2, (Height - Size) / 2, Size, Size);
