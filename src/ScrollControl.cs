@@ -75,7 +75,7 @@ namespace PeldeLia {
         public void ShowBox(HCRectangle Bounds) {
             if (Bounds.Top - vScrollBar1.Value > (Box.Height - Bounds.Height)) {
                 vScrollBar1.Value = Bounds.Bottom - Box.Height;
-            } else if (Bounds.Bottom - vScrollBar1.Value < 0) {
+            } else if (Bounds.Top - vScrollBar1.Value < 0) {
                 vScrollBar1.Value = Bounds.Top;
             }
         }
@@ -257,6 +257,8 @@ namespace PeldeLia {
                 if (MyControl != null) {
                     MyControl.MouseDrag += new VObjectMouse(MyControl_MouseDrag);
                     AddControl();
+                } else {
+                    OnResize();
                 }
             }
         }
@@ -316,7 +318,7 @@ namespace PeldeLia {
             Rendering = false;
             // Positions the child at the negated bar value so the view shows the content from that
             // offset.
-            if (MyControl.Left != hScrollBar1.Value) {
+            if (MyControl != null && MyControl.Left != hScrollBar1.Value) {
                 MyControl.Left = -hScrollBar1.Value;
                 Invalidate();
             }
@@ -325,7 +327,7 @@ namespace PeldeLia {
 
         void vScrollBar1_ValueChanged(object sender) {
             Rendering = false;
-            if (MyControl.Top != vScrollBar1.Value) {
+            if (MyControl != null && MyControl.Top != vScrollBar1.Value) {
                 MyControl.Top = -vScrollBar1.Value;
                 Invalidate();
             }

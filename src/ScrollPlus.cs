@@ -190,23 +190,23 @@ namespace PeldeLia
 					MyGrabPoint = new HCPoint(e.X, e.Y);
 					if (IsRunningOnMac) {
 						if (Width > Height) {
-							int X = 1 + Tools.RoundDouble((float)Value / (float)(Maximum - Minimum) * (Width - BarLength - 3));
+							int X = 1 + Tools.RoundDouble((float)(Value - Minimum) / (float)(Maximum - Minimum) * (Width - BarLength - 3));
 							MyDiffX = (e.X - X);
 						}
 						else {
-							int X = 1 + Tools.RoundDouble((float)Value / (float)(Maximum - Minimum) * (Height - BarLength - 3));
+							int X = 1 + Tools.RoundDouble((float)(Value - Minimum) / (float)(Maximum - Minimum) * (Height - BarLength - 3));
 							MyDiffY = (e.Y - X);
 						}
 					}
 					else {
 						if (Width > Height)
 						{
-							int X = Height + 1 + Tools.RoundDouble((float)Value / (float)(Maximum - Minimum) * (Width - Height - Height - BarLength - 1));
+							int X = Height + 1 + Tools.RoundDouble((float)(Value - Minimum) / (float)(Maximum - Minimum) * (Width - Height - Height - BarLength - 1));
 							MyDiffX = (e.X - X);
 						}
 						else
 						{
-							int Y = Width + 1 + Tools.RoundDouble((float)Value / (float)(Maximum - Minimum) * (Height - Width - Width - BarLength - 1));
+							int Y = Width + 1 + Tools.RoundDouble((float)(Value - Minimum) / (float)(Maximum - Minimum) * (Height - Width - Width - BarLength - 1));
 							MyDiffY = (e.Y - Y);
 						}
 					}
@@ -219,20 +219,20 @@ namespace PeldeLia
 				{
 					if (IsRunningOnMac) {
 						if (Width > Height) {
-							Value = Tools.RoundDouble((Maximum - Minimum) * ((float)(e.X - 1 - (BarLength / 2)) / (float)(Width - BarLength - 3)));
+							Value = Minimum + Tools.RoundDouble((Maximum - Minimum) * ((float)(e.X - 1 - (BarLength / 2)) / (float)(Width - BarLength - 3)));
 						}
 						else {
-							Value = Tools.RoundDouble((Maximum - Minimum) * ((float)(e.Y - 1 - (BarLength / 2)) / (float)(Height - BarLength - 3)));
+							Value = Minimum + Tools.RoundDouble((Maximum - Minimum) * ((float)(e.Y - 1 - (BarLength / 2)) / (float)(Height - BarLength - 3)));
 						}
 					}
 					else {
 						if (Width > Height)
 						{
-							Value = Tools.RoundDouble((Maximum - Minimum) * ((float)(e.X - Height - (BarLength / 2)) / (float)(Width - Height - Height - BarLength - 1)));
+							Value = Minimum + Tools.RoundDouble((Maximum - Minimum) * ((float)(e.X - Height - (BarLength / 2)) / (float)(Width - Height - Height - BarLength - 1)));
 						}
 						else
 						{
-							Value = Tools.RoundDouble((Maximum - Minimum) * ((float)(e.Y - Width - (BarLength / 2)) / (float)(Height - Width - Width - BarLength - 1)));
+							Value = Minimum + Tools.RoundDouble((Maximum - Minimum) * ((float)(e.Y - Width - (BarLength / 2)) / (float)(Height - Width - Width - BarLength - 1)));
 						}
 					}
 				}
@@ -335,7 +335,7 @@ namespace PeldeLia
 									// plus the original grab offset. Truncated and clamped
 									// movement then does not build up drift between the pointer
 									// and the bar.
-									int Use = (1 + Tools.RoundDouble((float)(NewValue) / (float)(Maximum - Minimum) * (Width - BarLength - 3)));
+									int Use = (1 + Tools.RoundDouble((float)(NewValue - Minimum) / (float)(Maximum - Minimum) * (Width - BarLength - 3)));
 									MyGrabPoint = new HCPoint(Use + MyDiffX, MyGrabPoint.Y);
 									Value = NewValue;
 								}
@@ -351,7 +351,7 @@ namespace PeldeLia
 									if (NewValue > Maximum) {
 										NewValue = Maximum;
 									}
-                                    int Use = (1 + Tools.RoundDouble((float)(NewValue) / (float)(Maximum - Minimum) * (Height - BarLength - 3)));
+                                    int Use = (1 + Tools.RoundDouble((float)(NewValue - Minimum) / (float)(Maximum - Minimum) * (Height - BarLength - 3)));
 									MyGrabPoint = new HCPoint(MyGrabPoint.X, Use + MyDiffY);
 									Value = NewValue;
 								}									
@@ -371,7 +371,7 @@ namespace PeldeLia
 									if (NewValue > Maximum) {
 										NewValue = Maximum;
 									}
-									int Use = (Height + 1 + Tools.RoundDouble((float)(NewValue) / (float)(Maximum - Minimum) * (Width - Height - Height - BarLength - 1)));
+									int Use = (Height + 1 + Tools.RoundDouble((float)(NewValue - Minimum) / (float)(Maximum - Minimum) * (Width - Height - Height - BarLength - 1)));
 									MyGrabPoint = new HCPoint(Use + MyDiffX, MyGrabPoint.Y);
 									Value = NewValue;
 								}
@@ -389,7 +389,7 @@ namespace PeldeLia
 									if (NewValue > Maximum) {
 										NewValue = Maximum;
 									}
-									int Use = (Width + 1 + Tools.RoundDouble((float)(NewValue) / (float)(Maximum - Minimum) * (Height - Width - Width - BarLength - 1)));
+									int Use = (Width + 1 + Tools.RoundDouble((float)(NewValue - Minimum) / (float)(Maximum - Minimum) * (Height - Width - Width - BarLength - 1)));
 									MyGrabPoint = new HCPoint(MyGrabPoint.X, Use + MyDiffY);
 									Value = NewValue;
 								}
@@ -405,7 +405,7 @@ namespace PeldeLia
 
 					if (IsRunningOnMac) {
 						if (Width > Height) {
-							if (new HCRectangle(1 + Tools.RoundDouble((float)Value / (float)(Maximum - Minimum) * (Width - BarLength - 3)), 1, BarLength, Height - 3).Contains(e.X, e.Y))
+							if (new HCRectangle(1 + Tools.RoundDouble((float)(Value - Minimum) / (float)(Maximum - Minimum) * (Width - BarLength - 3)), 1, BarLength, Height - 3).Contains(e.X, e.Y))
 							{
 								MyOver = 2;
 							}
@@ -415,7 +415,7 @@ namespace PeldeLia
 							}
 						}
 						else {
-							if (new HCRectangle(1, 1 + Tools.RoundDouble((float)Value / (float)(Maximum - Minimum) * (Height - BarLength - 3)), Width - 3, BarLength).Contains(e.X, e.Y))
+							if (new HCRectangle(1, 1 + Tools.RoundDouble((float)(Value - Minimum) / (float)(Maximum - Minimum) * (Height - BarLength - 3)), Width - 3, BarLength).Contains(e.X, e.Y))
 							{
 								MyOver = 2;
 							}
@@ -437,7 +437,7 @@ namespace PeldeLia
 							{
 								MyOver = 3;
 							}
-							else if (new HCRectangle(Height + 1 + Tools.RoundDouble((float)Value / (float)(Maximum - Minimum) * (Width - Height - Height - BarLength - 1)), 0, BarLength, Height + 2).Contains(e.X, e.Y))
+							else if (new HCRectangle(Height + 1 + Tools.RoundDouble((float)(Value - Minimum) / (float)(Maximum - Minimum) * (Width - Height - Height - BarLength - 1)), 0, BarLength, Height + 2).Contains(e.X, e.Y))
 							{
 								MyOver = 2;
 							}
@@ -456,7 +456,7 @@ namespace PeldeLia
 							{
 								MyOver = 3;
 							}
-							else if (new HCRectangle(0, Width + 1 + Tools.RoundDouble((float)Value / (float)(Maximum - Minimum) * (Height - Width - Width - BarLength - 1)), Width + 2, BarLength).Contains(e.X, e.Y))
+							else if (new HCRectangle(0, Width + 1 + Tools.RoundDouble((float)(Value - Minimum) / (float)(Maximum - Minimum) * (Height - Width - Width - BarLength - 1)), Width + 2, BarLength).Contains(e.X, e.Y))
 							{
 								MyOver = 2;
 							}
@@ -495,10 +495,10 @@ namespace PeldeLia
 
 					HCRectangle BarBounds;
 					if (Width > Height) {
-						BarBounds = new HCRectangle(1 + Tools.RoundDouble((float)(Value) / (float)(Maximum - Minimum) * (Width - BarLength - 3)), 1, BarLength, Height - 4);
+						BarBounds = new HCRectangle(1 + Tools.RoundDouble((float)(Value - Minimum) / (float)(Maximum - Minimum) * (Width - BarLength - 3)), 1, BarLength, Height - 4);
 					}
 					else {
-						BarBounds = new HCRectangle(1, 1 + Tools.RoundDouble((float)(Value) / (float)(Maximum - Minimum) * (Height - BarLength - 3)), Width - 4, BarLength);
+						BarBounds = new HCRectangle(1, 1 + Tools.RoundDouble((float)(Value - Minimum) / (float)(Maximum - Minimum) * (Height - BarLength - 3)), Width - 4, BarLength);
 					}
 
 					if ((MyOver == 2) || (MyPress == 2))
@@ -548,7 +548,7 @@ namespace PeldeLia
 
 						// Here the bar is inset by one pixel on each side, so it is drawn two
 						// pixels shorter than BarLength.
-						HCRectangle BarBounds = new HCRectangle(Height + Tools.RoundDouble((float)Value / (float)(Maximum - Minimum) * ((float)Width - (float)Height - (float)Height - (float)BarLength)) + 1, 1, BarLength - 2, Height - 2);
+						HCRectangle BarBounds = new HCRectangle(Height + Tools.RoundDouble((float)(Value - Minimum) / (float)(Maximum - Minimum) * ((float)Width - (float)Height - (float)Height - (float)BarLength)) + 1, 1, BarLength - 2, Height - 2);
 						if (MyOver == 2)
 						{
 							Art.DrawButton(e.Graphics, BarBounds, PushButtonState.Focus);
@@ -594,7 +594,7 @@ namespace PeldeLia
 						}
 						e.Graphics.FillPath(ArtColors.GetControlTextBrush(MyOver == 3, false, MyPress == 3, false), ArtSymbols.Get(Symbols.DownDelta, new HCRectangle(TwoBounds.Left + 1, TwoBounds.Top + 1, TwoBounds.Width - 4, TwoBounds.Height - 4)));
 
-						HCRectangle BarBounds = new HCRectangle(1, Width + Tools.RoundDouble((float)Value / (float)(Maximum - Minimum) * ((float)Height - (float)Width - (float)Width - (float)BarLength)) + 1, Width - 2, BarLength - 2);
+						HCRectangle BarBounds = new HCRectangle(1, Width + Tools.RoundDouble((float)(Value - Minimum) / (float)(Maximum - Minimum) * ((float)Height - (float)Width - (float)Width - (float)BarLength)) + 1, Width - 2, BarLength - 2);
 						if (MyOver == 2)
 						{
 							Art.DrawButton(e.Graphics, BarBounds, PushButtonState.Focus);

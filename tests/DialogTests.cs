@@ -127,6 +127,22 @@ public class DialogTests
                 Assert.True(Content.Top + 600 >= 0 && Content.Top + 620 <= Scroll.Height, "box below the view");
                 Scroll.ShowBox(new HCRectangle(0, 10, 20, 20));
                 Assert.Equal(-10, Content.Top);
+                Scroll.ShowBox(new HCRectangle(0, 5, 20, 20));
+                Assert.Equal(-5, Content.Top);
+
+                // Without content the bars go and the wheel scrolls nothing.
+                Scroll.Control = null;
+                Send(Form, WM_MOUSEWHEEL, -120 << 16, Middle.X, Middle.Y);
+                Assert.Equal(0, Scroll.VerticalValue);
+
+                // A bar whose range starts at 50 has its thumb at the top at 50, so a click low
+                // on the track moves it on.
+                Scroll.Visible = false;
+                var Bar = new ScrollPlus { Bounds = new HCRectangle(Scroll.Left, Scroll.Top, 16, 200), Minimum = 50, Maximum = 100, Value = 50 };
+                Form.Controls.Add(Bar);
+                HCPoint Low = Bar.PointToHost(new HCPoint(8, 180));
+                Click(Form, Low.X, Low.Y);
+                Assert.True(Bar.Value > 50);
                 Form.Close();
             }
         });
