@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using PeldeLia;
@@ -296,6 +298,44 @@ public class WindowTests : IDisposable
         Assert.True(Second.Focused && !First.Focused);
     }
 
+    // Job 2: hiding a control repaints the area it leaves; a control on no window maps rectangles
+    // by its own offsets and starts no drag.
+    [Fact]
+    public void HiddenControlIsRepaintedAwayAndALooseControlNeedsNoWindow()
+    {
+        var Form = new HostForm();
+        HCButton Button = NewButton("Go", 20, 60);
+        Form.Controls.Add(Button);
+        Open(Form);
+        var Repainted = new List<Rectangle>();
+        Form.Invalidated += (Sender, E) => Repainted.Add(E.InvalidRect);
+        Button.Visible = false;
+        Assert.Contains(Repainted, R => R.Contains(new Rectangle(20, 60, 100, 30)));
+        var Loose = new HCControl { Bounds = new HCRectangle(10, 20, 30, 40) };
+        Assert.Equal(new HCRectangle(15, 26, 7, 8), Loose.RectangleToScreen(new HCRectangle(5, 6, 7, 8)));
+        Loose.DoDragDrop("text", DragDropEffects.Copy, Loose);
+    }
+
+    // Jobs 3, 6 and 9: the controls of a closed window leave the toolkit's shared events.
+    [Fact]
+    public void ClosedWindowsControlsLeaveTheSharedEvents()
+    {
+        var Form = new HostForm();
+        var Controls = new object[] { NewButton("Go", 20, 60), new HCTextBox(), new HCControlHolder() };
+        Form.Controls.Add((HCButton)Controls[0]);
+        Form.Controls.Add((HCTextBox)Controls[1]);
+        Form.Controls.Add((HCControlHolder)Controls[2]);
+        Open(Form).Dispose();
+        foreach (FieldInfo Event in new[] { typeof(DrarevexSettings), typeof(Art) }
+            .SelectMany(T => T.GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+            .Where(F => F.Name.StartsWith("On") && F.FieldType.IsSubclassOf(typeof(Delegate))))
+        {
+            var Handlers = (Delegate)Event.GetValue(null);
+            if (Handlers != null)
+                Assert.DoesNotContain(Handlers.GetInvocationList(), H => Controls.Contains(H.Target));
+        }
+    }
+
     // Job 5
     [Fact]
     public void SearchBoxReportsTheQueryAndStepsThroughHitsWrapping()
@@ -383,9 +423,21 @@ public class WindowTests : IDisposable
         using (new Held(Form, WF.Keys.Control))
             Form.Press(WF.Keys.Control | WF.Keys.Z);
         Assert.Equal("hellolo!", Box.Text);
+        // The clear button empties the box as one step that Undo takes back.
+        Box.AllowClear = true;
+        int Size = Art.PropertyMediumHeight / 2;
+        HCPoint Clear = Box.PointToHost(new HCPoint(Box.Width - Size, Box.Height / 2));
+        Form.ClickAt(Clear.X, Clear.Y);
+        Assert.Equal("", Box.Text);
+        Box.Undo();
+        Assert.Equal("hellolo!", Box.Text);
         Form.ClickOn(Number);
         Form.Type("4a2");
         Assert.Equal("42", Number.Text);
+        Number.Text = "";
+        Number.KeyboardType = KeyboardTypes.EMail;
+        Form.Type("ann.lee@mail.com");
+        Assert.Equal("ann.lee@mail.com", Number.Text);
     }
 
     // Job 9
@@ -412,6 +464,13 @@ public class WindowTests : IDisposable
         Form.ClickOn(Hold);
         Assert.False(Hold.HoldValue);
         Assert.Equal(2, HoldClicks);
+        // Return toggles it too, and toggled off it is drawn released again.
+        Color Released = Form.PixelAt(145, 65);
+        Form.Press(WF.Keys.Return);
+        Assert.True(Hold.HoldValue);
+        Form.Press(WF.Keys.Return);
+        Assert.False(Hold.HoldValue);
+        Assert.Equal(Released, Form.PixelAt(145, 65));
     }
 
     // Job 10
