@@ -37,7 +37,7 @@ namespace PeldeLia
     #region Manage
     public HCFont Duplicate()
     {
-      return new HCFont(Name, Size, Style, Unit);
+      return new HCFont(Name, Size, Style, Unit) { LineHeight = LineHeight };
     }
     #endregion
     #region Win32

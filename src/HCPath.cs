@@ -5,27 +5,27 @@ using System.Drawing;
 namespace PeldeLia
 {
     /// <summary>
-    /// Records parts in order and replays them into a GraphicsPath only when first asked for.
+    /// Records parts in order and replays them into a GraphicsPath only when asked for.
     /// </summary>
     public class HCPath
     {
         /// <summary>
-        /// Parts appended after GetPath has run never reach the cached GraphicsPath, since MyPath
-        /// is built once and not reset.
+        /// Parts appended after GetPath has run are added to the cached GraphicsPath at the next
+        /// call; MyBuiltParts counts those already in it.
         /// </summary>
         List<IHCPathPart> MyParts = new List<IHCPathPart>();
         GraphicsPath MyPath;
+        int MyBuiltParts;
 
         public GraphicsPath GetPath()
         {
             if (MyPath == null)
             {
                 MyPath = new GraphicsPath();
-
-                for (int i = 0; i < MyParts.Count; i++)
-                {
-                    MyParts[i].AddToPath(MyPath);
-                }
+            }
+            for (; MyBuiltParts < MyParts.Count; MyBuiltParts++)
+            {
+                MyParts[MyBuiltParts].AddToPath(MyPath);
             }
             return MyPath;
         }
@@ -81,13 +81,9 @@ namespace PeldeLia
             MyParts.Add(new HCPathRectangle(NewBox.Left, NewBox.Top, NewBox.Width, NewBox.Height));
         }
 
-        /// <summary>
-        /// Adds the same close part as CloseFigure, so only the last open figure is closed, not
-        /// every figure.
-        /// </summary>
         public void CloseAllFigures()
         {
-            MyParts.Add(new HCPathClose());
+            MyParts.Add(new HCPathClose { All = true });
         }
         public void CloseFigure()
         {
@@ -101,6 +97,7 @@ namespace PeldeLia
 
     struct HCPathClose : IHCPathPart
     {
+        public bool All;
         public HCPathPartTypes Type
         {
             get { return HCPathPartTypes.Close; }
@@ -108,7 +105,10 @@ namespace PeldeLia
 
         public void AddToPath(GraphicsPath Path)
         {
-            Path.CloseFigure();
+            if (All)
+                Path.CloseAllFigures();
+            else
+                Path.CloseFigure();
         }
     }
 

@@ -44,6 +44,31 @@ public class ArtTests
     }
 
     [Fact]
+    public void PathTakesPartsAddedAfterItWasMeasured()
+    {
+        var Path = new HCPath();
+        Path.AddRectangle(0, 0, 10, 10);
+        Assert.Equal(10, Path.GetBounds().Width, 3);
+        Path.AddRectangle(20, 0, 10, 10);
+        Assert.Equal(30, Path.GetBounds().Width, 3);
+    }
+
+    [Fact]
+    public void RenderedTextKeepsBlankLinesAndACopiedFontsLineHeight()
+    {
+        using (var Image = new HCImage(10, 10))
+        {
+            var Canvas = HCGraphics.FromImage(Image);
+            HCFont Font = Art.GetFont(12).Duplicate();
+            Font.LineHeight = 2;
+            double Two = Art.MeasureRenderText(Canvas, "a\nb", Font, 500).Height;
+            Assert.True(Art.MeasureRenderText(Canvas, "a\n\nb", Font, 500).Height > Two + 12);
+            Assert.Equal(Two, Art.MeasureRenderText(Canvas, "a\nb", Font.Duplicate(), 500).Height, 3);
+            Canvas.Dispose();
+        }
+    }
+
+    [Fact]
     public void UnknownImageIsABlankPlaceholder()
     {
         Assert.False(ImageManager.Contains("NoSuchImage"));

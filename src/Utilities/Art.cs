@@ -1893,7 +1893,7 @@ namespace PeldeLia.Utilities
                         MyWords.Add("\n");
                         Holder.Length = 0;
                         // Skips the '\n' of a "\r\n" pair. "\n\r" still gives two breaks.
-                        if (i < Text.Length - 1 && Text[i + 1] == '\n')
+                        if (ch == '\r' && i < Text.Length - 1 && Text[i + 1] == '\n')
                             i++;
                     }
                     else if (ch == ' ' || ch == '\t')
