@@ -29,6 +29,19 @@ public class CoreTests
     }
 
     [Fact]
+    public void XmlTagEndsAfterABareOrUnquotedAttributeAndNamesKeepHyphens()
+    {
+        var Doc = new XmlDocument();
+        Doc.LoadXml("<word-list><item checked>one</item><item id=2>two</item><item/></word-list>");
+        Assert.Equal("word-list", Doc.DocumentElement.Name);
+        var Items = Doc.GetElementsByTagName("item");
+        Assert.Equal(3, Items.Count);
+        Assert.Equal("one", Items[0].InnerText);
+        Assert.Equal("2", Items[1]["id"].Value);
+        Assert.Equal("two", Items[1].InnerText);
+    }
+
+    [Fact]
     public void ToolsConvertNumbersDatesAndColors()
     {
         Assert.Equal(-42, Tools.ToInt("-42"));

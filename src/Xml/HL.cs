@@ -285,14 +285,14 @@ namespace PeldeLia.Xml
                             {
                                 AddAttribute(attrName.ToString(), null, ref CurrentNode);
                                 attrName.Length = 0;
-                                position = XmlDocument.XMLPosition.InName;
+                                position = XmlDocument.XMLPosition.Between;
                             }
                             else if (position == XmlDocument.XMLPosition.InValue)
                             {
                                 AddAttribute(attrName.ToString(), attrValue.ToString(), ref CurrentNode);
                                 attrName.Length = 0;
                                 attrValue.Length = 0;
-                                position = XmlDocument.XMLPosition.InName;
+                                position = XmlDocument.XMLPosition.Between;
                             }
                             else if ((position == XmlDocument.XMLPosition.InTagName) && (tagName.Length > 0))
                             {
@@ -392,6 +392,10 @@ namespace PeldeLia.Xml
                             else if (position == XmlDocument.XMLPosition.InName)
                             {
                                 attrName.Append(ch);
+                            }
+                            else if (position == XmlDocument.XMLPosition.InTagName)
+                            {
+                                tagName.Append(ch);
                             }
                             continue;
                         case ']':
