@@ -594,8 +594,8 @@ namespace PeldeLia.Utilities
 								IsAttributeName = false;
 							}
 							break;
-						// Only "-->" ends an HTML comment and sets context to Unknown. Outside a
-						// comment a dash is a symbol.
+						// Only "-->" ends an HTML comment and sets context to Unknown. Outside
+						// comments and strings a dash is a symbol.
 						case '-':
 							if (MyContext == CharTypes.HTMLNote) {
 								if (CurPos + 2 < MyLine.Length && MyLine[CurPos + 1].Value == '-' && MyLine[CurPos + 2].Value == '>') {
@@ -607,6 +607,8 @@ namespace PeldeLia.Utilities
 								} else {
 									MyLine.SetType(CurPos, MyContext);
 								}
+							} else if (MyContext == CharTypes.DoubleQuote || MyContext == CharTypes.SingleQuote || MyContext == CharTypes.SimpleNote || MyContext == CharTypes.ComplexNote) {
+								MyLine.SetType(CurPos, MyContext);
 							} else {
 								MyLine.SetType(CurPos, CharTypes.Symbol);
 							}
@@ -769,6 +771,8 @@ namespace PeldeLia.Utilities
 								} else {
 									MyLine.SetType(CurPos, MyContext);
 								}
+							} else if (MyContext == CharTypes.DoubleQuote || MyContext == CharTypes.SingleQuote) {
+								MyLine.SetType(CurPos, MyContext);
 							} else {
 								MyLine.SetType(CurPos, CharTypes.Symbol);
 							}
