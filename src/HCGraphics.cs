@@ -89,6 +89,8 @@ namespace PeldeLia {
 			HCGraphicsState Temp = MyStates[MyStates.Count - 1];
 			MyCanvas.Transform = Temp.Transform;
 			MyCanvas.Clip = Temp.Clip;
+			Temp.Transform.Dispose();
+			Temp.Clip.Dispose();
 			MyStates.RemoveAt(MyStates.Count - 1);
 		}
 		
@@ -190,6 +192,7 @@ namespace PeldeLia {
 				Attributes.SetColorMatrix(TheColorMatrix,  ColorMatrixFlag.Default,  ColorAdjustType.Bitmap );
 				
 				MyCanvas.DrawImage(NewB, DestBox.ToWinRectangle(), Left, Top, Width, Height, GraphicsUnit.Pixel, Attributes);
+				Attributes.Dispose();
 			}
 		}
 
@@ -366,6 +369,7 @@ namespace PeldeLia {
 			Region NewR = new Region(Path);
 			
 			ClipRegion(NewR, ClipType);
+			Path.Dispose();
 		}
 		
 		public void ClipPath(HCPath Path, GraphicsClipTypes ClipType) {
@@ -380,7 +384,7 @@ namespace PeldeLia {
 		
 		void ClipRegion(Region R, GraphicsClipTypes ClipType) {
 			// Clip returns a copy, so the combined region only takes effect when it is assigned
-			// back below.
+			// back below. The setter copies it again, so both regions are freed after.
 			Region Current = MyCanvas.Clip;
 			
 			switch (ClipType) {
@@ -395,6 +399,8 @@ namespace PeldeLia {
 					break;
 			}
 			MyCanvas.Clip = Current;
+			Current.Dispose();
+			R.Dispose();
 		}
 
 		public void FillShadow(HCPath Path) {

@@ -1279,7 +1279,7 @@ namespace PeldeLia.Utilities
                 MyPath.CloseFigure();
                 AddArc(MyPath, Box.Left + Art.ShadowOffset, Box.Top + Art.ShadowOffset, d, d, 180f, 90f);
                 AddArc(MyPath, Box.Right - d + Art.ShadowOffset, Box.Top + Art.ShadowOffset, d, d, 270f, 90f);
-                AddArc(MyPath, Box.Right - d, Box.Bottom - d, d, d, 0f, 90f);
+                AddArc(MyPath, Box.Right - d + Art.ShadowOffset, Box.Bottom - d + Art.ShadowOffset, d, d, 0f, 90f);
                 AddArc(MyPath, Box.Left + Art.ShadowOffset, Box.Bottom - d + Art.ShadowOffset, d, d, 90f, 90f);
                 MyPath.CloseFigure();
                 Canvas.FillPath(B, MyPath);

@@ -329,7 +329,7 @@ namespace PeldeLia.Utilities
     public static HCPen TextPen { get { return CurrentGUI.GetPen(40); } }
     public static HCBrush PressBrush { get { return CurrentGUI.PressBrush; } }
     public static HCBrush CarotBrush { get { return CurrentGUI.CarotBrush; } }
-    public static HCColor Text { get { return CurrentGUI.GetColor(0); } }
+    public static HCColor Text { get { return CurrentGUI.GetColor(40); } }
     public static HCBrush OverTextBrush { get { return CurrentGUI.OverTextBrush; } }
     public static HCColor Input { get { return CurrentGUI.Input; } }
     public static HCBrush InputBrush { get { return CurrentGUI.InputBrush; } }

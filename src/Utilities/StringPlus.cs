@@ -77,8 +77,8 @@ namespace PeldeLia.Utilities {
             return false;
         }
         public override int GetHashCode() {
-            // Hash is the default struct hash, not one derived from the characters.
-            return base.GetHashCode();
+            // Derived from the characters alone, as Equals compares them.
+            return ToString().GetHashCode();
         }
         public StringPlus Substring(int Start) {
             return Substring(Start, Value.Length - Start);
