@@ -1279,7 +1279,7 @@ namespace PeldeLia.Utilities
                 MyPath.CloseFigure();
                 AddArc(MyPath, Box.Left + Art.ShadowOffset, Box.Top + Art.ShadowOffset, d, d, 180f, 90f);
                 AddArc(MyPath, Box.Right - d + Art.ShadowOffset, Box.Top + Art.ShadowOffset, d, d, 270f, 90f);
-                AddArc(MyPath, Box.Right - d, Box.Bottom - d, d, d, 0f, 90f);
+                AddArc(MyPath, Box.Right - d + Art.ShadowOffset, Box.Bottom - d + Art.ShadowOffset, d, d, 0f, 90f);
                 AddArc(MyPath, Box.Left + Art.ShadowOffset, Box.Bottom - d + Art.ShadowOffset, d, d, 90f, 90f);
                 MyPath.CloseFigure();
                 Canvas.FillPath(B, MyPath);
@@ -1893,7 +1893,7 @@ namespace PeldeLia.Utilities
                         MyWords.Add("\n");
                         Holder.Length = 0;
                         // Skips the '\n' of a "\r\n" pair. "\n\r" still gives two breaks.
-                        if (i < Text.Length - 1 && Text[i + 1] == '\n')
+                        if (ch == '\r' && i < Text.Length - 1 && Text[i + 1] == '\n')
                             i++;
                     }
                     else if (ch == ' ' || ch == '\t')
