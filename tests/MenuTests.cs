@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.Windows.Forms;
 using PeldeLia;
 using PeldeLia.Menus;
 using Xunit;
+using WF = System.Windows.Forms;
 
 public class MenuTests
 {
@@ -38,6 +40,36 @@ public class MenuTests
             Form.Selected = null;
             Assert.False(Form.Press(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.J));
             Assert.Null(Form.Selected);
+        }
+    }
+
+    // Job 10: Up, End and Home in a popup with nothing to choose, or an empty one, change nothing;
+    // a popup cleared and refilled starts with nothing chosen.
+    [Fact]
+    public void PopupKeysWithNothingToChooseAndARefilledPopup()
+    {
+        SoftwareSettings.SoftwareName = "PeldeLiaMenuTest";
+        using (var Form = new WindowTests.HostForm())
+        {
+            var Chosen = new List<string>();
+            var Menu = new PopupMenu();
+            Menu.OnSelect += (Sender, Id) => Chosen.Add(Id);
+            Menu.AddItem(new HCMenuItem("One", "One", null, null) { Enabled = false });
+            Form.Show();
+            Form.ShowPopup(Menu, new HCRectangle(), new HCPoint(40, 60));
+            Form.Press(WF.Keys.Up);
+            Form.Press(WF.Keys.End);
+            Form.Press(WF.Keys.Home);
+            Assert.Equal(-1, Menu.CurrentSelected);
+            Menu.Clear();
+            Form.Press(WF.Keys.Home);
+            Menu.AddItem(new HCMenuItem("One", "One", null, null));
+            Menu.AddItem(new HCMenuItem("Two", "Two", null, null));
+            Form.Press(WF.Keys.End);
+            Menu.Clear();
+            Menu.AddItem(new HCMenuItem("Three", "Three", null, null));
+            Form.Press(WF.Keys.Return);
+            Assert.Empty(Chosen);
         }
     }
 }

@@ -26,6 +26,7 @@ namespace PeldeLia.Menus {
 
     public void Clear() {
       MyItems.Clear();
+      MyCurrentSelected = -1;
     }
 
     public int Count {
@@ -55,11 +56,12 @@ namespace PeldeLia.Menus {
 
     /// <summary>
     /// Searches from the top for the first visible enabled item; it stops at the current selection,
-    /// so if that is already first, nothing changes and false is returned.
+    /// so if that is already first, nothing changes and false is returned. With nothing selected it
+    /// stops after the last item.
     /// </summary>
     private bool SelectHome() {
       int p = 0;
-      while (p != MyCurrentSelected) {
+      while (p != MyCurrentSelected && p < MyItems.Count) {
         if (IsItemVisible(MyItems[p])) {
           if (MyItems[p].Enabled) {
             MyCurrentSelected = p;
@@ -67,7 +69,7 @@ namespace PeldeLia.Menus {
           }
         }
         p++;
-        if (p == MyItems.Count) {
+        if (p == MyItems.Count && MyCurrentSelected != -1) {
           p = 0;
         }
       }
@@ -107,8 +109,7 @@ namespace PeldeLia.Menus {
     }
 
     /// <summary>
-    /// With nothing selected (-1) and no eligible item, this loop never ends, because p never
-    /// becomes -1.
+    /// With nothing selected (-1) the search does not wrap, so it ends at -1 after one pass.
     /// </summary>
     private bool SelectPrevious() {
       int p = MyCurrentSelected - 1;
@@ -124,7 +125,7 @@ namespace PeldeLia.Menus {
           }
         }
         p--;
-        if (p == -1) {
+        if (p == -1 && MyCurrentSelected != -1) {
           p = MyItems.Count - 1;
         }
       }
@@ -141,7 +142,7 @@ namespace PeldeLia.Menus {
           }
         }
         p--;
-        if (p == -1) {
+        if (p == -1 && MyCurrentSelected != -1) {
           p = MyItems.Count - 1;
         }
       }
