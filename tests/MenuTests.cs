@@ -40,6 +40,10 @@ public class MenuTests
             Form.Selected = null;
             Assert.False(Form.Press(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.J));
             Assert.Null(Form.Selected);
+            Form.ToolBar.Add("~Find", "Find", null, null, "~File", new ShortcutKey("ctrl,shift,f"), false);
+            Assert.True(Form.Press(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.F));
+            Assert.Equal("Find", Form.Selected);
+            Assert.False(ShortcutKey.Parse(PeldeLia.Keys.F) == new ShortcutKey(""));
         }
     }
 

@@ -35,7 +35,7 @@ namespace PeldeLia.Menus
             }
             // Shift is normalised to ShiftKey here so that IsShiftTab and the other Shift tests,
             // which look only for ShiftKey, match shortcuts built from Keys.Shift. The string
-            // constructor skips this step and keeps Keys.Shift.
+            // constructor gives ShiftKey for "shift" itself.
             if (MyKeys != null)
             {
                 for (int X = 0; X < MyKeys.Length; X++)
@@ -83,16 +83,14 @@ namespace PeldeLia.Menus
                     {
                         switch (K[X])
                         {
-                            // Only F1 to F10 are spelled out here, so "f11" and "f12" fall through
-                            // to the unknown-key branch.
-                            case "f1": case "f2": case "f3": case "f4": case "f5": case "f6": case "f7": case "f8": case "f9": case "f10": case "home": case "end":
+                            case "f1": case "f2": case "f3": case "f4": case "f5": case "f6": case "f7": case "f8": case "f9": case "f10": case "f11": case "f12": case "home": case "end":
                                 MyKeys[X] = (Keys)Enum.Parse(typeof(Keys), K[X], true);
                                 break;
                             case "ctrl":
                                 MyKeys[X] = Keys.Control;
                                 break;
                             case "shift":
-                                MyKeys[X] = Keys.Shift;
+                                MyKeys[X] = Keys.ShiftKey;
                                 break;
                             case "alt":
                                 MyKeys[X] = Keys.Alt;
@@ -366,8 +364,8 @@ namespace PeldeLia.Menus
         }
 
         /// <summary>
-        /// Accepts Tab and ShiftKey in either order, but only ShiftKey. A Keys.Shift produced by
-        /// the string constructor does not match.
+        /// Accepts Tab and ShiftKey in either order, but only ShiftKey; both constructors turn
+        /// Shift into ShiftKey.
         /// </summary>
         public bool IsShiftTab
         {
@@ -435,8 +433,7 @@ namespace PeldeLia.Menus
         }
 
         /// <summary>
-        /// Removes every copy of K. The new array is sized for one removal, so a shortcut holding K
-        /// twice leaves a trailing Keys.None slot.
+        /// Removes every copy of K; the new array is cut to the keys kept.
         /// </summary>
         public void Remove(Keys K)
         {
@@ -452,6 +449,7 @@ namespace PeldeLia.Menus
                         Y += 1;
                     }
                 }
+                Array.Resize(ref N, Y);
                 Key = N;
             }
         }
@@ -525,8 +523,8 @@ namespace PeldeLia.Menus
         {
             if (!(obj is ShortcutKey)) return false;
             ShortcutKey X = (ShortcutKey)obj;
-            // Direct length compare. Either side having a null key array throws instead of
-            // returning false.
+            // A null key array (an empty shortcut) equals only another empty shortcut.
+            if (X.Key == null || Key == null) return X.IsEmpty && IsEmpty;
             if (X.Key.Length != Key.Length) return false;
             for (int Y = 0; Y < X.Key.Length; Y++)
             {
