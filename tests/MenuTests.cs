@@ -47,6 +47,29 @@ public class MenuTests
         }
     }
 
+    // Job 4: on a Mac, items with a shortcut only for other systems still go in; the Mac shortcut runs.
+    [Fact]
+    public void MacMenuTakesItemsWithoutAMacShortcut()
+    {
+        SoftwareSettings.SoftwareName = "PeldeLiaMenuTest";
+        Tools.IsRunningOnMac = true;
+        try
+        {
+            using (var Form = new MenuForm())
+            {
+                Form.ToolBar.Add("~Print", "Print", null, null, "~File", new ShortcutKey(PeldeLia.Keys.Control, PeldeLia.Keys.P), new ShortcutKey(), false);
+                Form.ToolBar.Add("~Close", "Close", null, null, "~File", new ShortcutKey(PeldeLia.Keys.Control, PeldeLia.Keys.F4), new ShortcutKey(), false);
+                Form.ToolBar.Add("~Export", "Export", null, null, "~File", new ShortcutKey(PeldeLia.Keys.F5), new ShortcutKey(PeldeLia.Keys.Control, PeldeLia.Keys.E), false);
+                Assert.True(Form.Press(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.E));
+                Assert.Equal("Export", Form.Selected);
+            }
+        }
+        finally
+        {
+            Tools.IsRunningOnMac = false;
+        }
+    }
+
     // Job 10: Up, End and Home in a popup with nothing to choose, or an empty one, change nothing;
     // a popup cleared and refilled starts with nothing chosen.
     [Fact]

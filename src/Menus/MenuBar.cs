@@ -260,10 +260,12 @@ namespace PeldeLia.Menus {
             if (NewShortcut.IsEmpty == false) {
                 NewMenu.ShowShortcut = true;
                 // On Mac only the Mac shortcut is shown and registered, and that happens only when
-                // the non-Mac shortcut is not empty.
+                // the non-Mac shortcut is not empty; an empty Mac shortcut is not registered.
                 if (Tools.IsRunningOnMac) {
                     NewMenu.Shortcut = NewMacShortcut;
-                    Shortcuts.Add(NewMacShortcut,NewId);
+                    if (!NewMacShortcut.IsEmpty) {
+                        Shortcuts.Add(NewMacShortcut,NewId);
+                    }
                 }
                 else {
                     NewMenu.Shortcut = NewShortcut;
