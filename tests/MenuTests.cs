@@ -70,6 +70,31 @@ public class MenuTests
         }
     }
 
+    // Job 4: a right click on a hold toolbar button leaves its toggle alone; a left click toggles it.
+    [Fact]
+    public void HoldButtonTogglesOnLeftClickOnly()
+    {
+        SoftwareSettings.SoftwareName = "PeldeLiaMenuTest";
+        using (var Form = new WindowTests.HostForm())
+        {
+            HCToolbarButton Bold = Form.ToolBar.Add("~Bold", "Bold", null, null, "~Edit");
+            Bold.Hold = true;
+            int Clicks = 0;
+            Bold.Click += Sender => Clicks++;
+            Form.Bounds = new HCRectangle(40, 40, 480, 360);
+            Form.Show();
+            Application.DoEvents();
+            HCPoint Centre = Bold.PointToHost(new HCPoint(Bold.Width / 2, Bold.Height / 2));
+            Form.ClickAt(Centre.X, Centre.Y, WF.MouseButtons.Right);
+            Assert.False(Bold.HoldValue);
+            Assert.Equal(0, Clicks);
+            Form.HidePopups();
+            Form.ClickAt(Centre.X, Centre.Y);
+            Assert.True(Bold.HoldValue);
+            Assert.Equal(1, Clicks);
+        }
+    }
+
     // Job 10: Up, End and Home in a popup with nothing to choose, or an empty one, change nothing;
     // a popup cleared and refilled starts with nothing chosen.
     [Fact]

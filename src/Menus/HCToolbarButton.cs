@@ -243,13 +243,13 @@ namespace PeldeLia.Menus {
 
     /// <summary>
     /// Hold buttons toggle and fire Click on press, while ordinary buttons fire on release; each
-    /// path raises Click once per click.
+    /// path raises Click once per click. A right button only opens the toolbar menu on release.
     /// </summary>
     public override void OnMouseDown(HCMouseEvent e) {
       if (Enabled) {
         if (!Hold) {
           Pressed = true;
-        } else {
+        } else if (e.Button != MouseButtons.Right) {
           // Writes the field directly so the HoldValue setter does not reset Pressed and repaint a
           // second time.
           this.MyHoldValue = !this.HoldValue;
@@ -258,7 +258,7 @@ namespace PeldeLia.Menus {
           }
         }
         Invalidate();
-        if (Hold) {
+        if (Hold && e.Button != MouseButtons.Right) {
           if (Click != null) {
             Click(this);
           }
@@ -312,12 +312,15 @@ namespace PeldeLia.Menus {
     }
 
     /// <summary>
-    /// Return fires Click on key up even for Hold buttons and does not flip HoldValue.
+    /// Return fires Click on key up even for Hold buttons and does not flip HoldValue; a held
+    /// button that is switched on stays pressed.
     /// </summary>
     public override void OnKeyUp(HCKeyEvent e) {
       if (Enabled) {
         if (e.Key.IsReturn) {
-          Pressed = false;
+          if (!Hold || !this.HoldValue) {
+            Pressed = false;
+          }
           if (Click != null) {
             Click(this);
           }
