@@ -71,6 +71,7 @@ namespace PeldeLia
 		/// </summary>
 		public void RunSearch(string Query)
 		{
+			IsWaiting = false;
 			MyText.Text = Query;
 			MyText.SelectAll();
 			MyText_OnEnterPressed(null);
