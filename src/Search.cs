@@ -60,6 +60,13 @@ namespace PeldeLia
 			Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
 		}
 
+		public override void Dispose()
+		{
+			DrarevexSettings.OnLanguageChanged -= new VEmpty(DrarevexSettings_OnLanguageChanged);
+			Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
+			base.Dispose();
+		}
+
         public override bool OnDoubleClick()
         {
             return true;

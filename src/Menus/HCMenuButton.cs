@@ -19,9 +19,12 @@ namespace PeldeLia.Menus {
         public HCMenuButton() {
             this.IsSolid = true;
             this.Cursor = HCCursor.Hand;
-            // Subscribes to a static event and never unsubscribes, so the settings hold a
-            // reference to every button created.
+            // Subscribes to a static event until the button is disposed with its form.
             DrarevexSettings.OnLanguageChanged += DrarevexSettings_OnLanguageChanged;
+        }
+        public override void Dispose() {
+            DrarevexSettings.OnLanguageChanged -= DrarevexSettings_OnLanguageChanged;
+            base.Dispose();
         }
         public override bool OnDoubleClick() {
             return true;

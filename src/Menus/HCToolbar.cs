@@ -37,6 +37,11 @@ namespace PeldeLia.Menus {
             MyMenu.AddItem(new HCMenuItem("~" + ToolbarIcons.IconsBigNoText.ToString(), ToolbarIcons.IconsBigNoText.ToString(), null, OnMenuPress));
             MyMenu.AddItem(new HCMenuItem("~" + ToolbarIcons.IconsSmallNoText.ToString(), ToolbarIcons.IconsSmallNoText.ToString(), null, OnMenuPress));
         }
+        public override void Dispose() {
+            Art.OnInterfaceSizeChanged -= ArtColors_OnToolbarIconsChanged;
+            ArtColors.OnToolbarIconsChanged -= ArtColors_OnToolbarIconsChanged;
+            base.Dispose();
+        }
         public void SetCheck(String NewId, bool Value) {
             if (MyHButtons.ContainsKey(NewId)) {
                 if (MyHButtons[NewId] != null) {

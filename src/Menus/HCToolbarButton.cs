@@ -27,8 +27,7 @@ namespace PeldeLia.Menus {
     public event VObject Click;
 
     /// <summary>
-    /// Subscribes to static settings events and never unsubscribes, so each button stays referenced
-    /// by those events for the life of the program.
+    /// Subscribes to static settings events until the button is disposed with its toolbar.
     /// </summary>
     public HCToolbarButton() {
       Selectable = true;
@@ -38,6 +37,12 @@ namespace PeldeLia.Menus {
       // recomputed here.
       DrarevexSettings.OnLanguageChanged += DrarevexSettings_OnLanguageChanged;
       ArtColors.OnToolbarIconsChanged += ArtColors_OnToolbarIconsChanged;
+    }
+
+    public override void Dispose() {
+      DrarevexSettings.OnLanguageChanged -= DrarevexSettings_OnLanguageChanged;
+      ArtColors.OnToolbarIconsChanged -= ArtColors_OnToolbarIconsChanged;
+      base.Dispose();
     }
 
     public bool Gap { // notice this is not HCSpacer but GAP!

@@ -9,8 +9,7 @@ namespace PeldeLia.Menus {
     public class MenuBar : HCControl {
 
         /// <summary>
-        /// The bar subscribes to static settings events, so it stays reachable from them for as
-        /// long as those events hold the handler.
+        /// The bar subscribes to static settings events until it is disposed with its form.
         /// </summary>
         public MenuBar(HCForm NewParent) {
             MyParent = NewParent;
@@ -21,6 +20,11 @@ namespace PeldeLia.Menus {
             MyMenu.AddItem(new HCMenuItem("~IconsBigText","IconsBigText", null, OnIconMenuPress));	
             MyMenu.AddItem(new HCMenuItem("~IconsBigNoText","IconsBigNoText", null, OnIconMenuPress));	
             MyMenu.AddItem(new HCMenuItem("~IconsSmallNoText","IconsSmallNoText", null, OnIconMenuPress));	
+        }
+        public override void Dispose() {
+            DrarevexSettings.OnLanguageChanged -= DrarevexSettings_OnLanguageChanged;
+            Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged;
+            base.Dispose();
         }
         public void AddControl(string Name,HCControl NewC) {
             Controls.Add(NewC);

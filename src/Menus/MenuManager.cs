@@ -34,6 +34,10 @@ namespace PeldeLia.Menus
 			MyMenuBar.OnShowSearch+=MyToolbar_OnShowSearch;
 			Art.OnInterfaceSizeChanged+=Art_OnInterfaceSizeChanged;
 			DrarevexSettings.OnLanguageChanged+=DrarevexSettings_OnLanguageChanged;
+			NewForm.Disposed+=delegate {
+				Art.OnInterfaceSizeChanged-=Art_OnInterfaceSizeChanged;
+				DrarevexSettings.OnLanguageChanged-=DrarevexSettings_OnLanguageChanged;
+			};
 		}
 		/// <summary>
 		/// Gets the bounds of the serach box.
