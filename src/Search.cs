@@ -60,6 +60,13 @@ namespace PeldeLia
 			Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
 		}
 
+		public override void Dispose()
+		{
+			DrarevexSettings.OnLanguageChanged -= new VEmpty(DrarevexSettings_OnLanguageChanged);
+			Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
+			base.Dispose();
+		}
+
         public override bool OnDoubleClick()
         {
             return true;
@@ -71,6 +78,7 @@ namespace PeldeLia
 		/// </summary>
 		public void RunSearch(string Query)
 		{
+			IsWaiting = false;
 			MyText.Text = Query;
 			MyText.SelectAll();
 			MyText_OnEnterPressed(null);

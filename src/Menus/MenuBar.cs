@@ -9,8 +9,7 @@ namespace PeldeLia.Menus {
     public class MenuBar : HCControl {
 
         /// <summary>
-        /// The bar subscribes to static settings events, so it stays reachable from them for as
-        /// long as those events hold the handler.
+        /// The bar subscribes to static settings events until it is disposed with its form.
         /// </summary>
         public MenuBar(HCForm NewParent) {
             MyParent = NewParent;
@@ -21,6 +20,11 @@ namespace PeldeLia.Menus {
             MyMenu.AddItem(new HCMenuItem("~IconsBigText","IconsBigText", null, OnIconMenuPress));	
             MyMenu.AddItem(new HCMenuItem("~IconsBigNoText","IconsBigNoText", null, OnIconMenuPress));	
             MyMenu.AddItem(new HCMenuItem("~IconsSmallNoText","IconsSmallNoText", null, OnIconMenuPress));	
+        }
+        public override void Dispose() {
+            DrarevexSettings.OnLanguageChanged -= DrarevexSettings_OnLanguageChanged;
+            Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged;
+            base.Dispose();
         }
         public void AddControl(string Name,HCControl NewC) {
             Controls.Add(NewC);
@@ -260,10 +264,12 @@ namespace PeldeLia.Menus {
             if (NewShortcut.IsEmpty == false) {
                 NewMenu.ShowShortcut = true;
                 // On Mac only the Mac shortcut is shown and registered, and that happens only when
-                // the non-Mac shortcut is not empty.
+                // the non-Mac shortcut is not empty; an empty Mac shortcut is not registered.
                 if (Tools.IsRunningOnMac) {
                     NewMenu.Shortcut = NewMacShortcut;
-                    Shortcuts.Add(NewMacShortcut,NewId);
+                    if (!NewMacShortcut.IsEmpty) {
+                        Shortcuts.Add(NewMacShortcut,NewId);
+                    }
                 }
                 else {
                     NewMenu.Shortcut = NewShortcut;
