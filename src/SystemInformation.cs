@@ -112,8 +112,8 @@ namespace PeldeLia
         }
 
 		/// <summary>
-		/// Picks the screen under the form's center, then subtracts the screen origin twice, once
-		/// into Base and again in the returned rectangle.
+		/// Picks the screen under the form's center and returns its working area relative to that
+		/// screen's origin.
 		/// </summary>
 		public static HCRectangle GetWorkingArea(PeldeLia.HCBaseForm CurrentForm)
 		{
@@ -122,7 +122,7 @@ namespace PeldeLia
             HCRectangle Screen = new HCRectangle(TheScreen.Bounds);
             Base.X = Base.X - Screen.X;
             Base.Y = Base.Y - Screen.Y;
-            return (new HCRectangle(Base.X - Screen.X, Base.Y - Screen.Y, Base.Width, Base.Height));
+            return (new HCRectangle(Base.X, Base.Y, Base.Width, Base.Height));
         }
 
         /// <summary>
