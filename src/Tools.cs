@@ -1084,10 +1084,9 @@ namespace PeldeLia
                     string.Format("{0:00}", DT.Seconds);
             }
 
-            // Milliseconds 250 prints as "2", so the output shows 2 where the exact value is 0.25
-            // s.
+            // Only the tenths digit is written: 250 ms prints as ".2" and 50 ms as ".0".
             return string.Format("{0:00}", DT.Hours) + ":" + string.Format("{0:00}", DT.Minutes) + ":" +
-                string.Format("{0:00}", DT.Seconds) + "." + string.Format("{0:0}", DT.Milliseconds).Substring(0, 1);
+                string.Format("{0:00}", DT.Seconds) + "." + string.Format("{0:000}", DT.Milliseconds).Substring(0, 1);
         }
 
         #endregion

@@ -37,6 +37,7 @@ public class CoreTests
         var When = new DateTime(2024, 2, 29, 13, 5, 9);
         Assert.Equal("2024.02.29 13:05:09", Tools.DateTimeToString(When));
         Assert.Equal(When, Tools.StringToDateTime(Tools.DateTimeToString(When)));
+        Assert.Equal("01:02:03.0", Tools.TimeToString(new TimeSpan(0, 1, 2, 3, 50)));
         var Color = Tools.ToColor("#f0a", HCColors.Black);
         Assert.Equal(new HCColor(255, 0, 170), Color);
         Assert.Equal("#FF00AA", Tools.FromColor(Color).ToUpper());
