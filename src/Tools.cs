@@ -1246,9 +1246,9 @@ namespace PeldeLia
         #region StringToTime
 
         /// <summary>
-        /// Accepts "[days ]HH:mm:ss[.f]". The fraction is read as a whole number of milliseconds,
-        /// so ".5" becomes 5 ms, not 500 ms. TimeToString writes only the first digit of the
-        /// milliseconds, so a value does not survive a round trip. Failures give TimeSpan zero.
+        /// Accepts "[days ]HH:mm:ss[.f]". The fraction is read as a decimal fraction of a second,
+        /// so ".5" becomes 500 ms. TimeToString writes only the tenths digit, so a value finer
+        /// than that does not survive a round trip. Failures give TimeSpan zero.
         /// </summary>
         public static TimeSpan StringToTime(string DT)
         {
@@ -1293,7 +1293,7 @@ namespace PeldeLia
                     Second = ToInt(Second2[0]);
                     if (Second2.Length > 1)
                     {
-                        Millisecond = ToInt(Second2[1]);
+                        Millisecond = ToInt((Second2[1] + "00").Substring(0, 3));
                     }
                 }
 

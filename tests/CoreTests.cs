@@ -38,6 +38,7 @@ public class CoreTests
         Assert.Equal("2024.02.29 13:05:09", Tools.DateTimeToString(When));
         Assert.Equal(When, Tools.StringToDateTime(Tools.DateTimeToString(When)));
         Assert.Equal("01:02:03.0", Tools.TimeToString(new TimeSpan(0, 1, 2, 3, 50)));
+        Assert.Equal(new TimeSpan(0, 1, 2, 3, 500), Tools.StringToTime("01:02:03.5"));
         var Color = Tools.ToColor("#f0a", HCColors.Black);
         Assert.Equal(new HCColor(255, 0, 170), Color);
         Assert.Equal("#FF00AA", Tools.FromColor(Color).ToUpper());
