@@ -240,26 +240,25 @@ namespace PeldeLia
             }
 
             String OWO = MySB.ToString();
-            // Names over 100 characters are shortened to at most 20 letters from the last 80
-            // characters plus the last 30 characters verbatim, keeping the name at 50 characters
-            // or less before the extension.
+            // Names over 100 characters are shortened to at most 20 letters from the characters
+            // before the last 30 plus the last 30 characters verbatim, keeping the name at 50
+            // characters or less before the extension.
             if (OWO.Length > 100)
             {
-                String OWO2 = OWO.Substring(OWO.Length - 80);
+                String OWO2 = OWO.Substring(0, OWO.Length - 30);
                 int Base;
-                // 80 characters split into steps of Ceiling(80 / 20) = 4, so the loop below runs
-                // 20 times and yields 20 letters.
+                // The characters are split into steps of Ceiling(Length / 20), so the loop below
+                // runs at most 20 times and yields at most 20 letters.
                 int Delta = (int)Math.Ceiling(OWO2.Length / 20d);
                 int Total = 0;
                 HCStringBuilder TEST = new HCStringBuilder();
                 for (int i = 0; i < OWO2.Length; i += Delta)
                 {
                     Total = 0;
-                    for (int j = 0; j < Delta; j++)
+                    for (int j = 0; j < Delta && i + j < OWO2.Length; j++)
                     {
-                        // This adds the same character OWO2[i] Delta times, so each letter comes
-                        // from one character times 4, not from the four characters in the step.
-                        Total += OWO2[i];
+                        // Each letter comes from the sum of all the characters in its step.
+                        Total += OWO2[i + j];
                     }
                     // The sum is folded into 52 values: 0 to 25 become 'A' to 'Z' and 26 to 51
                     // become 'a' to 'z'. For example a total of 30 gives 'e'.

@@ -125,6 +125,17 @@ public class HttpTests : IDisposable
             Assert.True(Tools.InternetCheckConnection(Web.Url, false, ref Error));
     }
 
+    static CacheDownload Download(string Url)
+    {
+        string Error = null;
+        Assert.Null(HCCache.Get(Url, ref Error));
+        CacheDownload Status = HCCache.GetStatus(Url);
+        for (int I = 0; I < 100 && !Status.Success && !Status.Failed; I++)
+            Thread.Sleep(50);
+        Assert.True(Status.Success, Status.Error);
+        return Status;
+    }
+
     [Fact]
     public void CacheDownloadsOnceThenReturnsTheFile()
     {
@@ -132,11 +143,7 @@ public class HttpTests : IDisposable
         {
             string Url = Web.Url + Guid.NewGuid().ToString("N") + ".txt";
             string Error = null;
-            Assert.Null(HCCache.Get(Url, ref Error));
-            CacheDownload Status = HCCache.GetStatus(Url);
-            for (int I = 0; I < 100 && !Status.Success && !Status.Failed; I++)
-                Thread.Sleep(50);
-            Assert.True(Status.Success, Status.Error);
+            CacheDownload Status = Download(Url);
             try
             {
                 string File = HCCache.Get(Url, ref Error);
@@ -148,6 +155,28 @@ public class HttpTests : IDisposable
             finally
             {
                 System.IO.File.Delete(Status.Filename);
+            }
+        }
+    }
+
+    [Fact]
+    public void LongUrlsThatDifferInTheShortenedPartAreCachedApart()
+    {
+        using (var Web = new Server(C => Utf8(C.Request.Url.AbsolutePath)))
+        {
+            string Long = Web.Url + new string('a', 99);
+            // Differs 39 characters from the end, inside the part of the file name that is shortened.
+            string Other = Long.Substring(0, Long.Length - 39) + "b" + Long.Substring(Long.Length - 38);
+            CacheDownload First = Download(Long + ".txt"), Second = null;
+            try
+            {
+                Second = Download(Other + ".txt");
+                Assert.Equal(new Uri(Other).AbsolutePath + ".txt", File.ReadAllText(Second.Filename));
+            }
+            finally
+            {
+                File.Delete(First.Filename);
+                if (Second != null) File.Delete(Second.Filename);
             }
         }
     }
