@@ -81,13 +81,14 @@ namespace PeldeLia
             }
 
             // Only one download runs per Url. A call for a Url still downloading returns null and
-            // starts nothing new; a failed one is replaced so it can be retried.
+            // starts nothing new; a failed one, or a finished one whose file is gone, is replaced
+            // so it can be retried.
             if (!MyDownloads.ContainsKey(Url))
             {
                 Console.WriteLine("Cache Download");
                 MyDownloads.Add(Url, new CacheDownload(Url, MyLocalFile));
             }
-            else if (MyDownloads[Url].Failed)
+            else if (MyDownloads[Url].Failed || MyDownloads[Url].Success)
             {
                 MyDownloads.Remove(Url);
                 Console.WriteLine("ReCache Download");
