@@ -14,10 +14,13 @@ namespace PeldeLia.Utilities {
         public static HCForm UIForm;
         public static event VString OnImageLoaded;
         public static HCImage GetImage(string Url, CacheTypes NewType) {
-            if (MyImages.ContainsKey(Url)) { return MyImages[Url].Image; }
-            // The placeholder is added before the thread starts, so repeated calls for the same
-            // URL before it finishes do not start more downloads.
-            MyImages.Add(Url, new ImageCacheItem(null, NewType));
+            // The table is shared with the download threads, so every use of it holds its lock.
+            lock (MyImages) {
+                if (MyImages.ContainsKey(Url)) { return MyImages[Url].Image; }
+                // The placeholder is added before the thread starts, so repeated calls for the same
+                // URL before it finishes do not start more downloads.
+                MyImages.Add(Url, new ImageCacheItem(null, NewType));
+            }
             HCSafeThread.Start(new VObject(DownloadImage), Url);
             return null;
         }
@@ -34,11 +37,13 @@ namespace PeldeLia.Utilities {
                 Response.Close();
                 // Checked because ClearTemp may have removed the entry while the download ran; in
                 // that case the result is dropped.
-                if (MyImages.ContainsKey(Url)) {
-                    MyImages[Url].Image = Result;
-                    // Raised on the download thread, not the UI thread.
-                    if (OnImageLoaded!=null) { OnImageLoaded(Url); }
+                bool Kept;
+                lock (MyImages) {
+                    Kept = MyImages.ContainsKey(Url);
+                    if (Kept) { MyImages[Url].Image = Result; }
                 }
+                // Raised on the download thread, not the UI thread, and outside the lock.
+                if (Kept && OnImageLoaded!=null) { OnImageLoaded(Url); }
             } catch (System.Exception e) { System.Console.WriteLine(e); }
         }
         private static HCImage TSFromStream(object Stream) {
@@ -49,19 +54,21 @@ namespace PeldeLia.Utilities {
         /// a Dictionary throws.
         /// </summary>
         public static void ClearTemp() {
-            var D = MyImages.GetEnumerator();
-            List<string> Removable = new List<string>();
-            while (D.MoveNext()) {
-                if (D.Current.Value.Type == CacheTypes.Temp) {
-                    Removable.Add(D.Current.Key);
-                    if (D.Current.Value.Image != null) {
-                        D.Current.Value.Image.Dispose();
-                        D.Current.Value.Image = null;
+            lock (MyImages) {
+                var D = MyImages.GetEnumerator();
+                List<string> Removable = new List<string>();
+                while (D.MoveNext()) {
+                    if (D.Current.Value.Type == CacheTypes.Temp) {
+                        Removable.Add(D.Current.Key);
+                        if (D.Current.Value.Image != null) {
+                            D.Current.Value.Image.Dispose();
+                            D.Current.Value.Image = null;
+                        }
                     }
                 }
-            }
-            for (int i = 0; i < Removable.Count; i++) {
-                MyImages.Remove(Removable[i]);
+                for (int i = 0; i < Removable.Count; i++) {
+                    MyImages.Remove(Removable[i]);
+                }
             }
         }
     }
