@@ -33,8 +33,12 @@ namespace PeldeLia.Utilities {
                 // Timeout is in milliseconds, so this is 30 seconds.
                 Request.Timeout = 30000;
                 WebResponse Response = Request.GetResponse();
-                HCImage Result = TSFromStream(Response.GetResponseStream());
-                Response.Close();
+                HCImage Result;
+                try {
+                    Result = TSFromStream(Response.GetResponseStream());
+                } finally {
+                    Response.Close();
+                }
                 // Checked because ClearTemp may have removed the entry while the download ran; in
                 // that case the result is dropped.
                 bool Kept;
