@@ -48,7 +48,11 @@ namespace PeldeLia.Utilities {
                 }
                 // Raised on the download thread, not the UI thread, and outside the lock.
                 if (Kept && OnImageLoaded!=null) { OnImageLoaded(Url); }
-            } catch (System.Exception e) { System.Console.WriteLine(e); }
+            } catch (System.Exception e) {
+                System.Console.WriteLine(e);
+                // A failed download drops its placeholder, so a later GetImage tries again.
+                lock (MyImages) { MyImages.Remove(Url); }
+            }
         }
         private static HCImage TSFromStream(object Stream) {
             return new HCImage((System.IO.Stream)Stream);
