@@ -134,7 +134,8 @@ namespace PeldeLia
     public static void Save()
     {
       // Watching is paused during the write so this process's own save does not flag a reload of
-      // itself.
+      // itself, and then set back as it was: a watcher that Load could not set up stays off.
+      Boolean Watching = MyWatcher.EnableRaisingEvents;
       MyWatcher.EnableRaisingEvents = false;
       String Path = null;
       try
@@ -158,7 +159,7 @@ namespace PeldeLia
           Tools.TrackError("Save Drarevex Settings " + ex.Message);
         }
       }
-      MyWatcher.EnableRaisingEvents = true;
+      MyWatcher.EnableRaisingEvents = Watching;
     }
     public static String GetString(String Name)
     {
