@@ -26,6 +26,7 @@ namespace PeldeLia
                 }
                 catch
                 {
+                    MyTimer.Dispose();
                     MyTimer = null;
                 }
             }
