@@ -151,7 +151,7 @@ namespace PeldeLia.Languages
         public bool SavedTemp
         {
             get { return MySavedTemp; }
-            set { MySavedTemp = true; }
+            set { MySavedTemp = value; }
         }
 
         public void Set(string ID, string Text)
