@@ -1056,7 +1056,8 @@ namespace PeldeLia
                 Rendering = false;
 
                 // Buttons are placed right to left, the first added being rightmost. Starting one
-                // Gap past Width puts the first button's right edge a Gap inside the border.
+                // Gap past Width cancels the first step's Gap, so the rightmost button ends at the
+                // bar's right edge, as the buttons end at its bottom edge.
                 int MyLeft = Width + PeldeLia.Utilities.Art.Gap;
 
                 for (int i = 0; i < MyButtons.Count; i++)
