@@ -184,10 +184,14 @@ namespace PeldeLia {
                         _Width = 0;
                     if (_Height < 0)
                         _Height = 0;
+                    if (MyControl is IScrollControl) {
+                        ((IScrollControl)MyControl).Refresh(_Width, _Height);
+                    }
                     NewHMax = 0;
                     NewVMax = 0;
-                    // The range is the part of the child that doesn't fit. Example: a 1000-pixel
-                    // child in a 780-pixel view gives a Maximum of 220.
+                    // The range is the part of the child that doesn't fit, at the size the child
+                    // takes for the view. Example: a 1000-pixel child in a 780-pixel view gives a
+                    // Maximum of 220.
                     if (MyBars == ScrollControlBars.Both || MyBars == ScrollControlBars.Horizontal) {
                         NewHMax = MyControl.Width - _Width;
                     }
@@ -198,9 +202,6 @@ namespace PeldeLia {
                         NewHMax = 0;
                     if (NewVMax < 0)
                         NewVMax = 0;
-                    if (MyControl is IScrollControl) {
-                        ((IScrollControl)MyControl).Refresh(_Width, _Height);
-                    }
                 }
                 Box.Size = new HCSize(_Width, _Height);
                 this.hScrollBar1.Visible = H;

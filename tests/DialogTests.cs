@@ -212,11 +212,10 @@ public class DialogTests
                 });
                 Assert.Equal(DialogResult.OK, Result);
                 Assert.Equal(34, Picker.CurrentCharacter);
-                // Widened and scrolled to the end, the last character's cell is in view and can be clicked.
+                // Scrolled to the end, the last character's cell is in view and can be clicked.
                 Picker = CharacterForm.Create();
                 Result = Modal<CharacterForm, DialogResult>(() => Picker.ShowDialog(Owner), Form =>
                 {
-                    Form.SetInnerSize(new HCSize(276, 300));
                     var Scroll = (ScrollControl)WindowTests.Find(Form.Controls, C => C is ScrollControl);
                     Scroll.VerticalValue = Scroll.VerticalMax;
                     int Cell = (int)(PeldeLia.Utilities.Art.ToolButtonL * 0.6), Columns = Scroll.Control.Width / Cell;

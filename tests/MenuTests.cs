@@ -5,8 +5,15 @@ using PeldeLia.Menus;
 using Xunit;
 using WF = System.Windows.Forms;
 
-public class MenuTests
+public class MenuTests : System.IDisposable
 {
+    // Popups left open on a disposed form keep the app-wide focus; the next test starts without it.
+    public void Dispose()
+    {
+        Tools.ActiveControl = null;
+        Tools.ActivePopupControl = null;
+    }
+
     class MenuForm : HCForm
     {
         public string Selected;
