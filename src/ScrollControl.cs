@@ -147,9 +147,10 @@ namespace PeldeLia {
                 bool H = false;
                 double PosV = 0;
                 double PosH = 0;
-                // Runs twice so an IScrollControl child can react to the available size on the
-                // first pass and the bars can be recomputed from its new size.
-                for (int x = 0; x < 2; x++) {
+                // Runs three times so an IScrollControl child can react to the available size on
+                // the first pass, the bars can be recomputed from its new size, and once more from
+                // the size it takes beside those bars.
+                for (int x = 0; x < 3; x++) {
                     // Keeps the old scroll position as a fraction of the range so AutoCenter can
                     // restore the same relative spot. With a Maximum of 0 the result is NaN or
                     // infinite.
@@ -184,14 +185,10 @@ namespace PeldeLia {
                         _Width = 0;
                     if (_Height < 0)
                         _Height = 0;
-                    if (MyControl is IScrollControl) {
-                        ((IScrollControl)MyControl).Refresh(_Width, _Height);
-                    }
                     NewHMax = 0;
                     NewVMax = 0;
-                    // The range is the part of the child that doesn't fit, at the size the child
-                    // takes for the view. Example: a 1000-pixel child in a 780-pixel view gives a
-                    // Maximum of 220.
+                    // The range is the part of the child that doesn't fit. Example: a 1000-pixel
+                    // child in a 780-pixel view gives a Maximum of 220.
                     if (MyBars == ScrollControlBars.Both || MyBars == ScrollControlBars.Horizontal) {
                         NewHMax = MyControl.Width - _Width;
                     }
@@ -202,6 +199,9 @@ namespace PeldeLia {
                         NewHMax = 0;
                     if (NewVMax < 0)
                         NewVMax = 0;
+                    if (MyControl is IScrollControl) {
+                        ((IScrollControl)MyControl).Refresh(_Width, _Height);
+                    }
                 }
                 Box.Size = new HCSize(_Width, _Height);
                 this.hScrollBar1.Visible = H;

@@ -194,7 +194,11 @@ public class WindowTests : IDisposable
     {
         Forms.Add(Form);
         if (Place)
+        {
+            // Placed where no test's pointer rests, not cascaded after the windows shown before.
+            Form.StartPosition = WF.FormStartPosition.Manual;
             Form.Bounds = new HCRectangle(40, 40, 480, 360);
+        }
         Form.Show();
         WF.Application.DoEvents();
         return Form;
